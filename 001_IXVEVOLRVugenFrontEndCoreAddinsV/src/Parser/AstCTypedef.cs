@@ -1,0 +1,9 @@
+namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser {
+	/// <summary>
+	/// Marker node with no data of its own.
+	/// </summary>
+	internal class AstCTypedef : AstAbstractCNode {
+		public AstCTypedef() {
+		}
+	}
+}
