@@ -61,7 +61,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                 case '(':
                     return ProcessOpeningParenthesis(editor);
                 case ',':
-                    // Keeps the comma from being typed only when refresh-on-comma is enabled.
+                    // Keeps the comma from being typed only when the insight handler refreshes on it.
                     if (RefreshInsightWindow(editor))
                     {
                         return CodeCompletionKeyPressResult.EatKey;
@@ -108,7 +108,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
             }
             if (ShowInsightWindow(editor, true, identifierExpressionResult))
             {
-                return CodeCompletionKeyPressResult.EatKey;
+                return CodeCompletionKeyPressResult.Completed;
             }
             return CodeCompletionKeyPressResult.None;
         }
@@ -194,7 +194,8 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                 return false;
             }
 
-            return true;
+            IInsightWindow insightWindow;
+            return insightHandler.InsightRefreshOnComma(editor, ',', out insightWindow);
         }
 
         private bool CanAutoComplete(char ch)

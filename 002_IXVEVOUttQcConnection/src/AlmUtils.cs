@@ -239,7 +239,7 @@ namespace IXVEVO.Utt.QcConnection
                 {
                     // The stored name may carry a path prefix; only the file name part is
                     // compared.
-                    string name = Path.GetFileName(attach.get_Name(1));
+                    string name = GetAlmFileName(attach.get_Name(1));
                     if (string.Compare(attachName, name, true) == 0)
                     {
                         LogFactory.LogUtt.Debug("Attachment found returning attachment with ID=" + (int)attach.ID);
@@ -358,8 +358,8 @@ namespace IXVEVO.Utt.QcConnection
             }
             int pathId;
 
-            string testName = Path.GetFileName(testPathWithoutPrefix);
-            string subjectPath = Path.GetDirectoryName(testPathWithoutPrefix);
+            string testName = GetAlmFileName(testPathWithoutPrefix);
+            string subjectPath = GetAlmDirectoryName(testPathWithoutPrefix);
 
 
             LogFactory.LogUtt.Debug("Test path wasn't found in cache. testName = " + testName + ", subjectPath = " + subjectPath);
@@ -575,7 +575,7 @@ namespace IXVEVO.Utt.QcConnection
             // A folder path with no inner backslash, for example "\Resources\", is taken to mean
             // the resource root.
             var qcResFolder = qcResFolderPath.Trim('\\').Contains("\\") == false ? GetRootsResourceFolder(tdConnection) :
-                FindResourceFolderByName(rootResourceFolderFactory, qcResFolderPath, Path.GetFileName(qcResFolderPath));
+                FindResourceFolderByName(rootResourceFolderFactory, qcResFolderPath, GetAlmFileName(qcResFolderPath));
 
             if (qcResFolder == null)
             {

@@ -20,7 +20,7 @@ namespace IXVEVO.Utt.QcConnection
         public static string EncryptString(string clearText)
         {
             byte[] clearBytes = Encoding.UTF8.GetBytes(clearText);
-            SymmetricAlgorithm symmetricAlgorithm = SymmetricAlgorithm.Create();
+            SymmetricAlgorithm symmetricAlgorithm = Aes.Create();
             MemoryStream encryptedStream = new MemoryStream();
 
             byte[] rgbIv = Encoding.ASCII.GetBytes(RgbIvStr);
@@ -45,7 +45,7 @@ namespace IXVEVO.Utt.QcConnection
 
             MemoryStream clearStream = new MemoryStream();
 
-            SymmetricAlgorithm symmetricAlgorithm = SymmetricAlgorithm.Create();
+            SymmetricAlgorithm symmetricAlgorithm = Aes.Create();
 
             byte[] rgbIv = Encoding.ASCII.GetBytes(RgbIvStr);
             byte[] key = Encoding.ASCII.GetBytes(KeyStr);

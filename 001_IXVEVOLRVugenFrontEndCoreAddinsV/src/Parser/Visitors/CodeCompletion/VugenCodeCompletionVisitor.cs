@@ -153,8 +153,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 				function = functionDefinition.Children[0].Accept(this, info) as IUttMethod;
 			}
 			// Children are visited again with the function as scope so that locals and nested
-			// calls in the body are attached to this method. The declarator child is therefore
-			// visited a second time.
+			// calls in the body are attached to this method.
 			functionDefinition.AcceptChildren(this, new AstCFunctionDefinitionInfo(function, data));
 			return function;
 		}

@@ -1,0 +1,5 @@
+vuser_init()
+{
+	lr_think_time(1);
+	return 0;
+}
