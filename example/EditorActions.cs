@@ -1,6 +1,6 @@
 // Delivers the editor actions given on the example's command line to the active editor, in order, and prints
 // what the editor shows after each: the completion window, the insight window, the tooltip.
-//   --caret=LINE:COL      move the caret            --type=TEXT         type the characters one by one
+//   --caret=LINE:COL      move the caret            --type=TEXT         type the characters one by one (\n, \t)
 //   --select=LENGTH       select from the caret     --ctrl-space        press Ctrl+Space
 //   --hover=LINE:COL      hover the mouse there     --ctrl-shift-space  press Ctrl+Shift+Space
 using System;
@@ -31,9 +31,7 @@ static class EditorActions
                     editor.Select(editor.Caret.Offset, int.Parse(value));
                     break;
                 case "--type":
-                    foreach (char ch in value.Replace("\\n", "\n")) UttCodeEditor.TypeChar(editor, ch);
-                    // The host re-parses the edited file in the background; here it happens right after typing.
-                    ParserService.ParseFile(editor.FileName);
+                    foreach (char ch in value.Replace("\\n", "\n").Replace("\\t", "\t")) UttCodeEditor.TypeChar(editor, ch);
                     break;
                 case "--ctrl-space":
                     if (!UttCodeEditor.PressShortcut(UttCodeEditor.CtrlSpaceShortcut)) Console.WriteLine("  (Ctrl+Space: nothing shown)");
@@ -50,6 +48,8 @@ static class EditorActions
             }
             Console.WriteLine("{0} -> caret {1}:{2}, line: {3}", arg, editor.Caret.Line, editor.Caret.Column, CurrentLine(editor));
             Print(editor);
+            // The host re-parses an edited file in the background; here it happens after the typing is shown.
+            if (name == "--type") ParserService.ParseFile(editor.FileName);
         }
     }
 
@@ -75,7 +75,8 @@ static class EditorActions
         ICompletionListWindow completion = editor.ActiveCompletionWindow;
         if (completion != null)
         {
-            string word = DocumentUtilitites.GetWordBeforeCaret(editor).Trim();
+            string word = new string(editor.Document.GetText(0, editor.Caret.Offset).Reverse()
+                .TakeWhile(ch => char.IsLetterOrDigit(ch) || ch == '_').Reverse().ToArray());
             var items = completion.List.Items.ToList();
             var matching = items.Where(i => i.Text.StartsWith(word, StringComparison.OrdinalIgnoreCase)).ToList();
             Console.WriteLine("  Completion window: {0} items, {1} starting with \"{2}\":", items.Count, matching.Count, word);

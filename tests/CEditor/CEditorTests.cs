@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using ICSharpCode.Core;
 using ICSharpCode.SharpDevelop.Editor;
-using ICSharpCode.SharpDevelop.Editor.CodeCompletion;
 using ICSharpCode.SharpDevelop.Gui;
 using IXVEVO.LR.VuGen.ServiceCore;
 using IXVEVO.LR.VuGen.ServiceCore.Interfaces;

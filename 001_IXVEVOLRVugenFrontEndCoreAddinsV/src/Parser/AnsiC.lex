@@ -19,7 +19,7 @@ IS  [uUlL]*
 ^[ \t]*#([^\\\r\n]|\\[^\r\n]|\\\r?\n)*     { Directive(); }
 "/*"([^*]|\*+[^*/])*\*+"/"                  { AddComment(true); }
 "//"[^\r\n]*                                { AddComment(false); }
-[ \t\v\f\r\n]+                              { }
+[ \t\v\f\r]+|\n                               { }
 {L}({L}|{D})*                               { return Word(); }
 0[xX]{H}+{IS}                               { return Integer(yytext.Substring(2), 16); }
 0[0-7]*{IS}                                 { return Integer(yytext, 8); }

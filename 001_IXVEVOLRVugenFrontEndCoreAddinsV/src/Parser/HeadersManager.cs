@@ -506,7 +506,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 			var anchestors = GetAllAnchestors(filePath);
 
 			foreach (DependencyVertex dependency in anchestors) {
-				dependency.IsDirty = true;
+				((DependencyVertex)_dependencyGraph.GetVertex(dependency.Data)).IsDirty = true;
 			}
 
 			DependencyVertex vertex;

@@ -170,9 +170,11 @@ namespace ICSharpCode.SharpDevelop.Editor.AvalonEdit
 
         public IInsightItem SelectedItem { get; set; }
 
+        /// <summary>The handlers hear of the move first; a caret before StartOffset then closes the window.</summary>
         void OnCaretPositionChanged(object sender, EventArgs e)
         {
             if (CaretPositionChanged != null) CaretPositionChanged(this, e);
+            if (!IsClosed && _textArea.Caret.Offset < StartOffset) Close();
         }
 
         void OnDocumentChanged(object sender, TextChangeEventArgs e)

@@ -58,15 +58,12 @@ namespace ICSharpCode.SharpDevelop.Editor.CodeCompletion
     public interface ICompletionListWindow
     {
         ICompletionItemList List { get; }
-        int StartOffset { get; set; }
-        int EndOffset { get; set; }
         void Close();
     }
 
     public interface IInsightItem
     {
         object Header { get; }
-        object Content { get; }
     }
 
     /// <summary>Shows a method's parameter names; the one at HighlightParameter is marked with '[' ']'.</summary>
@@ -89,8 +86,6 @@ namespace ICSharpCode.SharpDevelop.Editor.CodeCompletion
                 return Entity.Name + "(" + string.Join(", ", parts) + ")";
             }
         }
-
-        public object Content { get { return null; } }
 
         public override string ToString() { return (string)Header; }
     }
@@ -184,7 +179,7 @@ namespace ICSharpCode.SharpDevelop.Editor.CodeCompletion
                 PreselectionLength = expression.Expression == null ? 0 : expression.Expression.Length
             };
             foreach (ICompletionEntry entry in entries)
-                list.Items.Add(new DefaultCompletionItem(entry.Name) { Description = entry.GetType().Name });
+                list.Items.Add(new DefaultCompletionItem(entry.Name));
             list.SortItems();
             return editor.ShowCompletionWindow(list);
         }

@@ -39,7 +39,6 @@ namespace ICSharpCode.SharpDevelop.Editor
         void Remove(int offset, int length);
         Location OffsetToPosition(int offset);
         int PositionToOffset(int line, int column);
-        event EventHandler<TextChangeEventArgs> Changed;
     }
 
     public interface ITextEditorProvider

@@ -104,6 +104,9 @@ namespace IXVEVO.Utt.Common
         /// <summary>The user-facing text of an error message, with its arguments filled in.</summary>
         public static string Format(string message, params object[] args) =>
             args == null || args.Length == 0 ? message : string.Format(message, args);
+
+        /// <summary>A log line for an exception: the message followed by the exception's type and text.</summary>
+        public static string FormatException(string message, Exception ex) => message + ex.GetType().Name + ": " + ex.Message;
     }
 }
 
@@ -115,6 +118,8 @@ namespace IXVEVO.Utt.Common.Exceptions
         {
             Title = title;
         }
+
+        public UttException(string message, Exception innerException) : base(message, innerException) { }
 
         public string Title { get; }
     }

@@ -116,47 +116,33 @@ namespace ICSharpCode.SharpDevelop.Dom
     public interface IReturnType
     {
         string Name { get; }
-        string FullyQualifiedName { get; }
-    }
-
-    /// <summary>A type known by its name only.</summary>
-    public class NamedReturnType : IReturnType
-    {
-        public NamedReturnType(string name) { Name = name; }
-        public string Name { get; }
-        public string FullyQualifiedName => Name;
-        public override string ToString() => Name;
     }
 
     public class ArrayReturnType : IReturnType
     {
+        private readonly IReturnType _elementType;
+        private readonly int _dimensions;
+
         public ArrayReturnType(IProjectContent projectContent, IReturnType elementType, int dimensions)
         {
-            ElementType = elementType; ArrayDimensions = dimensions;
+            _elementType = elementType; _dimensions = dimensions;
         }
-        public IReturnType ElementType { get; }
-        public int ArrayDimensions { get; }
-        public string Name => ElementType.Name + "[" + new string(',', Math.Max(0, ArrayDimensions - 1)) + "]";
-        public string FullyQualifiedName => Name;
+        public string Name => _elementType.Name + "[" + new string(',', Math.Max(0, _dimensions - 1)) + "]";
         public override string ToString() => Name;
     }
 
     /// <summary>A pointer to (reference of) the element type, e.g. char* .</summary>
     public class ReferenceReturnType : IReturnType
     {
-        public ReferenceReturnType(IReturnType elementType) { ElementType = elementType; }
-        public IReturnType ElementType { get; }
-        public string Name => ElementType.Name + "*";
-        public string FullyQualifiedName => Name;
+        private readonly IReturnType _elementType;
+        public ReferenceReturnType(IReturnType elementType) { _elementType = elementType; }
+        public string Name => _elementType.Name + "*";
         public override string ToString() => Name;
     }
 
     public interface IEntity
     {
         string Name { get; }
-        string FullyQualifiedName { get; }
-        IClass DeclaringType { get; }
-        ModifierEnum Modifiers { get; }
         DomRegion Region { get; }
         DomRegion BodyRegion { get; }
     }
@@ -171,10 +157,7 @@ namespace ICSharpCode.SharpDevelop.Dom
         IList<IParameter> Parameters { get; }
     }
 
-    public interface IField : IMember
-    {
-        bool IsLocalVariable { get; }
-    }
+    public interface IField : IMember { }
 
     public interface IParameter
     {
@@ -188,20 +171,13 @@ namespace ICSharpCode.SharpDevelop.Dom
         ICompilationUnit CompilationUnit { get; }
         IProjectContent ProjectContent { get; }
         IList<IMethod> Methods { get; }
-        IList<IField> Fields { get; }
         bool HasCompoundClass { get; set; }
     }
 
     public abstract class AbstractMember : IMember
     {
-        protected AbstractMember(IClass declaringType, string name)
-        {
-            DeclaringType = declaringType; Name = name;
-        }
+        protected AbstractMember(IClass declaringType, string name) { Name = name; }
         public string Name { get; }
-        public string FullyQualifiedName => DeclaringType == null ? Name : DeclaringType.FullyQualifiedName + "." + Name;
-        public IClass DeclaringType { get; }
-        public ModifierEnum Modifiers { get; set; }
         public DomRegion Region { get; set; } = DomRegion.Empty;
         public DomRegion BodyRegion { get; set; } = DomRegion.Empty;
         public IReturnType ReturnType { get; set; }
@@ -215,7 +191,7 @@ namespace ICSharpCode.SharpDevelop.Dom
         public DefaultMethod(string name, IReturnType type, ModifierEnum m, DomRegion region, DomRegion bodyRegion, IClass declaringType)
             : base(declaringType, name)
         {
-            ReturnType = type; Modifiers = m; Region = region; BodyRegion = bodyRegion;
+            ReturnType = type; Region = region; BodyRegion = bodyRegion;
         }
 
         public IList<IParameter> Parameters { get; } = new List<IParameter>();
@@ -226,17 +202,14 @@ namespace ICSharpCode.SharpDevelop.Dom
         public DefaultField(IReturnType type, string name, ModifierEnum m, DomRegion region, IClass declaringType)
             : base(declaringType, name)
         {
-            ReturnType = type; Modifiers = m; Region = region;
+            ReturnType = type; Region = region;
         }
-
-        public virtual bool IsLocalVariable => false;
 
         /// <summary>A variable declared in a function or at file level, owned by the calling class.</summary>
         public class LocalVariableField : DefaultField
         {
             public LocalVariableField(IReturnType type, string name, DomRegion region, IClass callingClass)
                 : base(type, name, ModifierEnum.None, region, callingClass) { }
-            public override bool IsLocalVariable => true;
         }
     }
 
@@ -256,18 +229,14 @@ namespace ICSharpCode.SharpDevelop.Dom
     {
         public DefaultClass(ICompilationUnit compilationUnit, string fullyQualifiedName)
         {
-            CompilationUnit = compilationUnit; FullyQualifiedName = fullyQualifiedName;
+            CompilationUnit = compilationUnit; Name = fullyQualifiedName.Substring(fullyQualifiedName.LastIndexOf('.') + 1);
         }
         public ICompilationUnit CompilationUnit { get; }
         public IProjectContent ProjectContent => CompilationUnit?.ProjectContent;
-        public string FullyQualifiedName { get; }
-        public string Name => FullyQualifiedName.Substring(FullyQualifiedName.LastIndexOf('.') + 1);
-        public IClass DeclaringType => null;
-        public ModifierEnum Modifiers => ModifierEnum.Public;
+        public string Name { get; }
         public DomRegion Region => DomRegion.Empty;
         public DomRegion BodyRegion => DomRegion.Empty;
         public IList<IMethod> Methods { get; } = new List<IMethod>();
-        public IList<IField> Fields { get; } = new List<IField>();
         public bool HasCompoundClass { get; set; }
     }
 
@@ -280,7 +249,7 @@ namespace ICSharpCode.SharpDevelop.Dom
 
     public class DefaultProjectContent : IProjectContent
     {
-        private readonly Dictionary<string, ICompilationUnit> _units = new Dictionary<string, ICompilationUnit>(StringComparer.OrdinalIgnoreCase);
+        private readonly Dictionary<string, ICompilationUnit> _units = new Dictionary<string, ICompilationUnit>(StringComparer.Ordinal);
 
         public IEnumerable<IClass> Classes
         {

@@ -20,14 +20,12 @@ namespace IXVEVO.Utt.Logger
         void Error(string message);
     }
 
-    /// <summary>Keeps the messages in memory (newest last).</summary>
+    /// <summary>Writes the messages to the trace listeners.</summary>
     public class Logger : ILogger
     {
-        private readonly List<string> _entries = new List<string>();
-        public Logger(string name) { Name = name; }
-        public string Name { get; }
-        public IList<string> Entries { get { lock (_entries) return _entries.ToList(); } }
-        private void Add(string level, string message) { lock (_entries) _entries.Add(level + " " + message); }
+        private readonly string _name;
+        public Logger(string name) { _name = name; }
+        private void Add(string level, string message) => System.Diagnostics.Trace.WriteLine($"{_name} {level} {message}");
         public void Debug(string message) => Add("DEBUG", message);
         public void Info(string message) => Add("INFO", message);
         public void Warn(string message) => Add("WARN", message);
@@ -41,10 +39,9 @@ namespace IXVEVO.Utt.InformationPanes
 
     public class TaskCategory
     {
-        public TaskCategory(string name, string displayName, string image) { Name = name; DisplayName = displayName; Image = image; }
+        public TaskCategory(string name, string displayName, string image) { Name = name; DisplayName = displayName; }
         public string Name { get; }
         public string DisplayName { get; }
-        public string Image { get; }
     }
 
     /// <summary>An error pad entry.</summary>

@@ -40,7 +40,6 @@ namespace ICSharpCode.SharpDevelop.Gui
 
     public interface IWorkbench
     {
-        IList<IViewContent> ViewContentCollection { get; }
         /// <summary>Setting another view raises ActiveViewContentChanged.</summary>
         IViewContent ActiveViewContent { get; set; }
         event EventHandler ActiveViewContentChanged;
@@ -52,8 +51,6 @@ namespace ICSharpCode.SharpDevelop.Gui
     {
         private readonly List<IViewContent> _views = new List<IViewContent>();
         private IViewContent _active;
-
-        public IList<IViewContent> ViewContentCollection => _views.AsReadOnly();
 
         public IViewContent ActiveViewContent
         {
@@ -101,13 +98,9 @@ namespace ICSharpCode.SharpDevelop.Gui
     {
         public static IWorkbench Workbench { get; set; } = new DefaultWorkbench();
 
-        public static bool InvokeRequired => false;
-
         public static void SafeThreadCall(Action method) => method();
 
         public static void SafeThreadAsyncCall(Action method) => method();
-
-        public static R SafeThreadFunction<R>(Func<R> method) => method();
 
         public static R SafeThreadFunction<A, R>(Func<A, R> method, A arg1) => method(arg1);
     }

@@ -80,7 +80,7 @@ namespace ICSharpCode.SharpDevelop
 
         private static readonly Dictionary<string, FileEntry> Entries = new Dictionary<string, FileEntry>(StringComparer.Ordinal);
 
-        public static IProjectContent CurrentProjectContent { get; } = new DefaultProjectContent();
+        private static readonly IProjectContent CurrentProjectContent = new DefaultProjectContent();
 
         public static string[] TaskListTokens { get; set; } = { "TODO", "FIXME", "HACK", "UNDONE" };
 
@@ -217,10 +217,8 @@ namespace ICSharpCode.SharpDevelop
 
 namespace ICSharpCode.SharpDevelop.Project
 {
-    public interface IProject
-    {
-        string Name { get; }
-    }
+    /// <summary>A project of the workbench; parsers are asked whether they can parse one.</summary>
+    public interface IProject { }
 }
 
 namespace ICSharpCode.SharpDevelop.Services

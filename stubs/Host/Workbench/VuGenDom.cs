@@ -114,7 +114,6 @@ namespace IXVEVO.LR.VuGen.Dom.VuGenC
         }
 
         public string Name { get; }
-        public string FullyQualifiedName => Name;
         public override string ToString() => Name;
     }
 
