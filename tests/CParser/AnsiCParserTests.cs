@@ -77,12 +77,12 @@ namespace Tests.CParser
         [Fact]
         public void FunctionBodyDeclarationsAreItsLocalVariables()
         {
-            var unit = Visit("int g;\nAction()\n{\n\tint i, *p;\n\tfor (int k = 0; k < 2; k++) { char c; }\n\treturn 0;\n}\n");
+            var unit = Visit("int g;\nAction()\n{\n\tint i, *p;\n\tfor (int k = 0; k < 2; k++) { char c; }\n\tchar buf[8];\n\treturn 0;\n}\n");
 
             var action = (IUttMethod)unit.RootClass.Methods.Single();
-            Assert.Equal("int i; int* p; int k; char c", Fields(action.Variables));
+            Assert.Equal("int i; int* p; int k; char c; char[] buf", Fields(action.Variables));
             Assert.Equal("int g", Fields(unit.GlobalVariables));
-            Assert.Equal(new DomRegion(2, 1, 7, 2), action.BodyRegion);
+            Assert.Equal(new DomRegion(2, 1, 8, 2), action.BodyRegion);
         }
 
         [Fact]

@@ -81,9 +81,8 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 			IReturnType returnType = GetReturnType(info.Pointer, info.AstCDeclarationInfo.DeclarationSpecifiers);
 			ArrayReturnType arrayType = new ArrayReturnType(_unit.ProjectContent, returnType, declarator.Dimention);
 			IField field = CreateFieldObject(declarator, arrayType);
-			// Array declarators use the external data directly as the scope, unlike plain
-			// declarators, which unwrap it from the function definition info.
-			StoreField(info.AstCDeclarationInfo.ExternalData, field);
+			AstCFunctionDefinitionInfo prevInfo = info.AstCDeclarationInfo.ExternalData as AstCFunctionDefinitionInfo;
+			StoreField(prevInfo == null ? null : prevInfo.InternalData, field);
 			return field;
 		}
 
