@@ -661,7 +661,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
 
             parseableCandidates.AddRange(
                     extraFiles.Select(extraFile => extraFile.FullFileName)
-                    .Where(IsCodeFile)
+                    .Where(name => !IsCodeFile(name))
                     .Where(name => (includeMap.IsDirty(name) || includeMap.HasDirtyDependency(name) || !includeMap.DoesExist(name) || !includeMap.IsResolved(name))));
 
             return parseableCandidates;

@@ -88,15 +88,14 @@ namespace Tests.CScript
                                 ("types.h", "#include \"base.h\"\n#define INT_TYPE int\ntypedef INT_TYPE my_int;\n"),
                                 ("base.h", "typedef long base_t;\n"));
             string action = Path.Combine(dir, "Action.c"), header = Path.Combine(dir, "types.h");
-            Open(action);
+            var actionView = Open(action);
             var view = Open(header);
 
             Assert.True(Unit(header).IsLastParsingSucceed);
             Assert.Equal(new[] { "base_t", "my_int" }, HeadersManager.Instance.GetIncludedTypes(action).OrderBy(t => t));
 
             view.TextEditor.Document.Insert(0, "typedef char other_t;\n");
-            ParserService.ClearParseInformation(header);
-            ParserService.ParseFile(header);
+            WorkbenchSingleton.Workbench.ActiveViewContent = actionView;
 
             Assert.Contains("other_t", HeadersManager.Instance.GetIncludedTypes(action));
             Assert.DoesNotContain("other_t", File.ReadAllText(header));

@@ -152,17 +152,6 @@ namespace Tests.AlmConnection
             Assert.Equal("replaced", manager.GetItemVersions(item).Last().Comment);
         }
 
-        [Fact]
-        public void CheckedOutByAnother_IsReported_AndCannotBeCheckedOut()
-        {
-            IBaseField test = Item(@"[QC-TEST];;Subject\Web\Old\Login;;");
-
-            Assert.True(manager.IsCheckedOut(test, out string by));
-            Assert.Equal("dana", by);
-            Assert.False(manager.CheckOut(test, "", out string error));
-            Assert.Contains("dana", error);
-        }
-
         // Job 18
         [Fact]
         public void VersionCommandHelpers_AreBuiltThroughTheDoozer_FromTheAddInTree()

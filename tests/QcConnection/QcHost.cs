@@ -45,7 +45,7 @@ namespace Tests.AlmConnection
         public static void RunAutoStart()
         {
             Codon codon = AddInTree.GetTreeNode(UttAutoStartCommand.AddInTreePath).Codons.First(c => c.Id == "QcConnectionServiceAutoStartCommand");
-            ((UttAutoStartCommand)codon.BuildItem(null)).BeforeWorkbenchCreated();
+            ((UttAutoStartCommand)codon.BuildItem()).BeforeWorkbenchCreated();
         }
 
         public static QcConnection Connection => UttConnectionService.Instance.Connection as QcConnection;

@@ -27,7 +27,7 @@ namespace Mercury.TD.Client.Ota.QC9
     public class TDConnection : ITDConnection4
     {
         /// <summary>Server URL (without trailing '/', any case) to project file.</summary>
-        public static IDictionary<string, string> Servers { get; } = ReadServers();
+        static IDictionary<string, string> Servers { get; } = ReadServers();
 
         XElement server;
         AlmProject project;
@@ -41,9 +41,7 @@ namespace Mercury.TD.Client.Ota.QC9
             return servers;
         }
 
-        public string User { get; private set; }
-        public bool Connected => server != null;
-        public bool LoggedIn => User != null;
+        string User { get; set; }
         public bool ProjectConnected => project != null;
         public string ServerVersion => (string)server?.Attribute("version");
 
@@ -119,7 +117,7 @@ namespace Mercury.TD.Client.Ota.QC9
 
         void ReadSubject(XElement e, string parentPath)
         {
-            var folder = new SubjectFolder(Name(e), parentPath == null ? Name(e) : parentPath + "\\" + Name(e));
+            var folder = new SubjectFolder(parentPath == null ? Name(e) : parentPath + "\\" + Name(e));
             subjects[folder.Path] = folder;
             folder.AttachmentList.AddRange(e.Elements("attachment").Select(NewAttachment));
             foreach (XElement t in e.Elements("test"))
@@ -184,7 +182,6 @@ namespace Mercury.TD.Client.Ota.QC9
 
         public string this[string fieldName]
         {
-            get => fields.TryGetValue(fieldName, out string v) ? v : "";
             set => fields[fieldName] = value ?? "";
         }
 
@@ -221,9 +218,8 @@ namespace Mercury.TD.Client.Ota.QC9
     {
         public readonly List<Entity> AttachmentList = new List<Entity>();
 
-        public SubjectFolder(string name, string path) { Name = name; Path = path; }
+        public SubjectFolder(string path) { Path = path; }
 
-        public string Name { get; }
         public string Path { get; }
         public object Attachments => new Factory(AttachmentList);
     }

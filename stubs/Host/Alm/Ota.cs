@@ -20,7 +20,7 @@ namespace Mercury.TD.Client.Ota.QC9
     public interface ITDFilter
     {
         /// <summary>Field condition: a value, "quoted" or 'quoted' literal (* matches any text), or ^folder path^.</summary>
-        string this[string fieldName] { get; set; }
+        string this[string fieldName] { set; }
         string Text { get; }
         void set_Filter(string fieldName, string value);
         IList NewList();
@@ -58,8 +58,6 @@ namespace Mercury.TD.Client.Ota.QC9
         ITestFactory TestFactory { get; }
         object ComponentFolderFactory { get; }
         ITreeManager TreeManager { get; }
-        bool Connected { get; }
-        bool LoggedIn { get; }
         bool ProjectConnected { get; }
         string ServerVersion { get; }
         void InitConnection(string serverUrl);
@@ -87,7 +85,6 @@ namespace Mercury.TD.Client.Ota.QC9
 
     public interface ISubjectNode
     {
-        string Name { get; }
         string Path { get; }
     }
 

@@ -21,8 +21,6 @@ namespace ICSharpCode.Core
         };
         static readonly Dictionary<string, Lazy<IConditionEvaluator>> evaluators = new Dictionary<string, Lazy<IConditionEvaluator>>();
 
-        public static IReadOnlyList<AddIn> AddIns { get { lock (nodes) return addIns.ToList(); } }
-
         /// <summary>Reads one manifest into the tree; a file read before is not read again.</summary>
         public static AddIn Load(string fileName)
         {
@@ -58,7 +56,7 @@ namespace ICSharpCode.Core
                     properties[a.Name.LocalName] = a.Value;
                 if (e.Name.LocalName == "Condition")
                 {
-                    AddCodons(addIn, path, e, conditions.Append(new Condition(properties["name"], properties)).ToArray());
+                    AddCodons(addIn, path, e, conditions.Append(new Condition(properties["name"])).ToArray());
                     continue;
                 }
                 Codon codon = new Codon(addIn, e.Name.LocalName, properties, conditions);
@@ -132,7 +130,7 @@ namespace ICSharpCode.Core
                 Condition[] conditions = codon.Conditions.Concat(additionalConditions ?? Enumerable.Empty<Condition>()).ToArray();
                 if (!doozer.HandleConditions && !conditions.All(c => c.IsValid(caller)))
                     continue;
-                if (doozer.BuildItem(new BuildItemArgs(caller, codon, conditions)) is T item)
+                if (doozer.BuildItem(new BuildItemArgs(codon)) is T item)
                     items.Add(item);
             }
             return items;
@@ -199,12 +197,10 @@ namespace ICSharpCode.Core
         public string Id => Properties["id"];
         public Properties Properties { get; }
         public Condition[] Conditions { get; }
-        public string this[string key] => Properties[key];
-
-        public object BuildItem(object caller)
+        public object BuildItem()
         {
             IDoozer doozer = AddInTree.GetDoozer(Name) ?? throw new InvalidOperationException("No doozer named " + Name);
-            return doozer.BuildItem(new BuildItemArgs(caller, this, Conditions));
+            return doozer.BuildItem(new BuildItemArgs(this));
         }
     }
 
@@ -218,8 +214,6 @@ namespace ICSharpCode.Core
             get => values.TryGetValue(key, out string v) ? v : null;
             set => values[key] = value;
         }
-
-        public bool Contains(string key) => values.ContainsKey(key);
     }
 
     public interface IDoozer
@@ -230,16 +224,12 @@ namespace ICSharpCode.Core
 
     public class BuildItemArgs
     {
-        public BuildItemArgs(object caller, Codon codon, IEnumerable<Condition> conditions)
+        public BuildItemArgs(Codon codon)
         {
-            Caller = caller;
             Codon = codon;
-            Conditions = conditions;
         }
 
-        public object Caller { get; }
         public Codon Codon { get; }
-        public IEnumerable<Condition> Conditions { get; }
     }
 
     public interface IConditionEvaluator
@@ -250,15 +240,12 @@ namespace ICSharpCode.Core
     /// <summary>A named condition; it is evaluated by the condition evaluator a manifest declares under that name.</summary>
     public class Condition
     {
-        public Condition(string name, Properties properties = null)
+        public Condition(string name)
         {
             Name = name;
-            Properties = properties ?? new Properties();
         }
 
         public string Name { get; }
-        public Properties Properties { get; }
-        public string this[string key] => Properties[key];
 
         public bool IsValid(object owner)
         {
@@ -270,7 +257,6 @@ namespace ICSharpCode.Core
 
     public abstract class AbstractCommand
     {
-        public object Owner { get; set; }
         public abstract void Run();
     }
 

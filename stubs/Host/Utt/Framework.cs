@@ -13,7 +13,6 @@ namespace IXVEVO.Utt.Core
     /// <summary>A server connection an add-in registers under /Utt/Connections.</summary>
     public interface IUttConnection
     {
-        bool Connected { get; }
         /// <summary>Reconnects as the saved state or the prepared command-line arguments say.</summary>
         void RestoreConnection();
     }
@@ -110,7 +109,7 @@ namespace IXVEVO.Utt.ConnectionService
         public void RestoreConnection(string addinId)
         {
             Codon codon = AddInTree.GetTreeNode(ConnectionsPath, true).Codons.First(c => c.Id == addinId);
-            Connection = (IUttConnection)codon.BuildItem(this);
+            Connection = (IUttConnection)codon.BuildItem();
             Connection.RestoreConnection();
         }
     }

@@ -101,9 +101,8 @@ namespace IXVEVO.Utt.Common
 {
     public static class ExceptionFormatter
     {
-        /// <summary>The user-facing text of an error message, with its arguments filled in.</summary>
-        public static string Format(string message, params object[] args) =>
-            args == null || args.Length == 0 ? message : string.Format(message, args);
+        /// <summary>The user-facing text of an error message.</summary>
+        public static string Format(string message) => message;
 
         /// <summary>A log line for an exception: the message followed by the exception's type and text.</summary>
         public static string FormatException(string message, Exception ex) => message + ex.GetType().Name + ": " + ex.Message;
@@ -114,14 +113,9 @@ namespace IXVEVO.Utt.Common.Exceptions
 {
     public class UttException : Exception
     {
-        public UttException(string title, string message, Exception innerException) : base(message, innerException)
-        {
-            Title = title;
-        }
+        public UttException(string title, string message, Exception innerException) : base(message, innerException) { }
 
         public UttException(string message, Exception innerException) : base(message, innerException) { }
-
-        public string Title { get; }
     }
 }
 
@@ -149,8 +143,6 @@ namespace IXVEVO.Utt.ProgressDialog
 
         protected bool IsIndicationAlive { get; private set; }
 
-        public string StatusMessage { get; private set; }
-
         public void ShowProgressIndicationAsync(string message)
         {
             IsIndicationAlive = true;
@@ -160,7 +152,6 @@ namespace IXVEVO.Utt.ProgressDialog
 
         protected void UpdateStatusMessage(string message)
         {
-            StatusMessage = message;
             StatusShown?.Invoke(message);
         }
 
