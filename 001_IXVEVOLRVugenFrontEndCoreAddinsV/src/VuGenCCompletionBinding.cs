@@ -95,11 +95,11 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
             VuGenCExpressionResult identifierExpressionResult =
                 VuGenCExpressionFinder.FindMethodIdentifierBeforeOpeningBrace(editor, true);
             // For an end-transaction step the parenthesis and an opening quote are inserted here,
-            // and the caret is left just after the parenthesis.
+            // and the caret is left just after the quote.
             if (CanShowTransactionList(identifierExpressionResult))
             {
                 editor.Document.Insert(editor.Caret.Offset, "(\"");
-                editor.Caret.Offset = editor.Caret.Offset + 1;
+                editor.Caret.Offset = editor.Caret.Offset + 2;
 
                 ShowTransactionsList(editor, identifierExpressionResult);
                 // The parenthesis has already been inserted above, so the editor must not insert

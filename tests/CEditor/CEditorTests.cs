@@ -147,16 +147,18 @@ namespace Tests.CEditor
         }
 
         // Job 8
-        [Fact]
-        public void OpeningParenthesisShowsParametersAndCommasMoveTheHighlight()
+        [Theory]
+        [InlineData(10, "lr_save_string(", "lr_save_string([param_value], param_name)", "lr_save_string(param_value, [param_name])")]
+        [InlineData(15, "add(", "add([a], b)", "add(a, [b])")]  // a function of the file
+        public void OpeningParenthesisShowsParametersAndCommasMoveTheHighlight(int line, string call, string first, string second)
         {
-            ITextEditor editor = Open(10, 2);
-            Type(editor, "lr_save_string(");
-            Assert.Equal("lr_save_string([param_value], param_name)", Insight(editor));
+            ITextEditor editor = Open(line, 2);
+            Type(editor, call);
+            Assert.Equal(first, Insight(editor));
             Type(editor, "x,");
-            Assert.Equal("lr_save_string(param_value, [param_name])", Insight(editor));
-            Assert.Contains("lr_save_string(x,", editor.Document.Text);
-            editor.Caret.Offset = editor.Document.Text.IndexOf("string(") + 6;
+            Assert.Equal(second, Insight(editor));
+            Assert.Contains(call + "x,", editor.Document.Text);
+            editor.Caret.Offset = editor.Document.Text.LastIndexOf(call) + call.Length - 1;
             Assert.Null(editor.ActiveInsightWindow);
         }
 
@@ -171,14 +173,6 @@ namespace Tests.CEditor
             Assert.Equal(expected, Insight(editor));
         }
 
-        [Fact]
-        public void OpeningParenthesisOfAFunctionOfTheFileShowsItsParameters()
-        {
-            ITextEditor editor = Open(15, 2);
-            Type(editor, "add(1, ");
-            Assert.Equal("add(a, [b])", Insight(editor));
-        }
-
         // Job 9
         [Fact]
         public void OpeningParenthesisAfterEndTransactionInsertsQuoteAndListsTransactions()
@@ -187,6 +181,8 @@ namespace Tests.CEditor
             Type(editor, "lr_end_transaction(");
             Assert.Contains("\tlr_end_transaction(\"\n", editor.Document.Text);
             Assert.Equal(new[] { "Login" }, Items(editor));
+            Type(editor, "L");
+            Assert.Contains("\tlr_end_transaction(\"L\n", editor.Document.Text);
         }
 
         [Theory]

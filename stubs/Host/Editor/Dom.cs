@@ -14,14 +14,7 @@ namespace ICSharpCode.SharpDevelop.Dom
     {
         public ResolveResult(IClass callingClass, IMember callingMember, IReturnType resolvedType)
         {
-            CallingClass = callingClass;
-            CallingMember = callingMember;
-            ResolvedType = resolvedType;
         }
-
-        public IClass CallingClass { get; private set; }
-        public IMember CallingMember { get; private set; }
-        public IReturnType ResolvedType { get; set; }
     }
 
     /// <summary>A local variable or field by name.</summary>
@@ -98,10 +91,7 @@ namespace ICSharpCode.SharpDevelop.Dom
     {
         public LanguageProperties(StringComparer nameComparer)
         {
-            NameComparer = nameComparer;
         }
-
-        public StringComparer NameComparer { get; private set; }
 
         public virtual bool ShowInNamespaceCompletion(IClass c)
         {

@@ -32,11 +32,9 @@ namespace NGenerics.DataStructures.General
         public Vertex(T data, double weight)
         {
             Data = data;
-            Weight = weight;
         }
 
-        public T Data { get; set; }
-        public double Weight { get; set; }
+        public T Data { get; }
 
         /// <summary>Every edge that touches this vertex, in either direction.</summary>
         public IList<Edge<T>> IncidentEdges => Incident.AsReadOnly();

@@ -36,16 +36,9 @@ namespace ICSharpCode.SharpDevelop.Dom
         public override string ToString() => $"[{BeginLine}:{BeginColumn} - {EndLine}:{EndColumn}]";
     }
 
-    public interface IFreezable
-    {
-        void Freeze();
-        bool IsFrozen { get; }
-    }
-
     public interface IComment
     {
         bool IsBlockComment { get; }
-        string CommentTag { get; }
         string CommentText { get; }
         DomRegion Region { get; }
     }
@@ -54,10 +47,9 @@ namespace ICSharpCode.SharpDevelop.Dom
     {
         public DefaultComment(bool isBlockComment, string commentTag, string commentText, DomRegion region)
         {
-            IsBlockComment = isBlockComment; CommentTag = commentTag; CommentText = commentText; Region = region;
+            IsBlockComment = isBlockComment; CommentText = commentText; Region = region;
         }
         public bool IsBlockComment { get; }
-        public string CommentTag { get; }
         public string CommentText { get; }
         public DomRegion Region { get; }
     }
@@ -84,29 +76,14 @@ namespace ICSharpCode.SharpDevelop.Dom
     public interface IUsing { }
     public interface IAttribute { }
 
-    public interface IUsingScope : IFreezable
-    {
-        IList<IUsingScope> ChildScopes { get; }
-        string NamespaceName { get; }
-        IUsingScope Parent { get; }
-        DomRegion Region { get; }
-        IList<IUsing> Usings { get; }
-    }
+    public interface IUsingScope { }
 
-    public interface ICompilationUnit : IFreezable
+    public interface ICompilationUnit
     {
         IList<IClass> Classes { get; }
         string FileName { get; set; }
-        IUsingScope UsingScope { get; }
-        IList<IAttribute> Attributes { get; }
-        IList<IComment> DokuComments { get; }
-        bool ErrorsDuringCompile { get; set; }
         IList<FoldingRegion> FoldingRegions { get; }
-        IClass GetInnermostClass(int caretLine, int caretColumn);
-        LanguageProperties Language { get; }
-        IList<IComment> MiscComments { get; }
         IProjectContent ProjectContent { get; }
-        object Tag { get; set; }
         IList<TagComment> TagComments { get; }
     }
 
@@ -143,7 +120,6 @@ namespace ICSharpCode.SharpDevelop.Dom
     public interface IEntity
     {
         string Name { get; }
-        DomRegion Region { get; }
         DomRegion BodyRegion { get; }
     }
 
@@ -163,13 +139,10 @@ namespace ICSharpCode.SharpDevelop.Dom
     {
         string Name { get; }
         IReturnType ReturnType { get; }
-        DomRegion Region { get; }
     }
 
     public interface IClass : IEntity
     {
-        ICompilationUnit CompilationUnit { get; }
-        IProjectContent ProjectContent { get; }
         IList<IMethod> Methods { get; }
         bool HasCompoundClass { get; set; }
     }
@@ -178,7 +151,6 @@ namespace ICSharpCode.SharpDevelop.Dom
     {
         protected AbstractMember(IClass declaringType, string name) { Name = name; }
         public string Name { get; }
-        public DomRegion Region { get; set; } = DomRegion.Empty;
         public DomRegion BodyRegion { get; set; } = DomRegion.Empty;
         public IReturnType ReturnType { get; set; }
         public override string ToString() => Name;
@@ -191,7 +163,7 @@ namespace ICSharpCode.SharpDevelop.Dom
         public DefaultMethod(string name, IReturnType type, ModifierEnum m, DomRegion region, DomRegion bodyRegion, IClass declaringType)
             : base(declaringType, name)
         {
-            ReturnType = type; Region = region; BodyRegion = bodyRegion;
+            ReturnType = type; BodyRegion = bodyRegion;
         }
 
         public IList<IParameter> Parameters { get; } = new List<IParameter>();
@@ -202,7 +174,7 @@ namespace ICSharpCode.SharpDevelop.Dom
         public DefaultField(IReturnType type, string name, ModifierEnum m, DomRegion region, IClass declaringType)
             : base(declaringType, name)
         {
-            ReturnType = type; Region = region;
+            ReturnType = type;
         }
 
         /// <summary>A variable declared in a function or at file level, owned by the calling class.</summary>
@@ -217,11 +189,10 @@ namespace ICSharpCode.SharpDevelop.Dom
     {
         public DefaultParameter(string name, IReturnType type, DomRegion region)
         {
-            Name = name; ReturnType = type; Region = region;
+            Name = name; ReturnType = type;
         }
         public string Name { get; }
         public IReturnType ReturnType { get; }
-        public DomRegion Region { get; }
         public override string ToString() => (ReturnType?.Name + " " + Name).Trim();
     }
 
@@ -229,12 +200,9 @@ namespace ICSharpCode.SharpDevelop.Dom
     {
         public DefaultClass(ICompilationUnit compilationUnit, string fullyQualifiedName)
         {
-            CompilationUnit = compilationUnit; Name = fullyQualifiedName.Substring(fullyQualifiedName.LastIndexOf('.') + 1);
+            Name = fullyQualifiedName.Substring(fullyQualifiedName.LastIndexOf('.') + 1);
         }
-        public ICompilationUnit CompilationUnit { get; }
-        public IProjectContent ProjectContent => CompilationUnit?.ProjectContent;
         public string Name { get; }
-        public DomRegion Region => DomRegion.Empty;
         public DomRegion BodyRegion => DomRegion.Empty;
         public IList<IMethod> Methods { get; } = new List<IMethod>();
         public bool HasCompoundClass { get; set; }

@@ -39,9 +39,8 @@ namespace IXVEVO.Utt.InformationPanes
 
     public class TaskCategory
     {
-        public TaskCategory(string name, string displayName, string image) { Name = name; DisplayName = displayName; }
+        public TaskCategory(string name, string displayName, string image) { Name = name; }
         public string Name { get; }
-        public string DisplayName { get; }
     }
 
     /// <summary>An error pad entry.</summary>

@@ -24,20 +24,18 @@ namespace IXVEVO.LR.VuGen.ServiceCore
         {
             lock (Services)
             {
-                Add<IVugenConfigurationService>(new VugenConfigurationService(), false);
-                Add<IVuGenProjectService>(new VuGenProjectService(), false);
-                Add<IProtocolService>(new ProtocolService(), false);
-                Add<IStepService>(new BackEnd.StepManager.Step.StepService(), false);
+                Add<IVugenConfigurationService>(new VugenConfigurationService());
+                Add<IVuGenProjectService>(new VuGenProjectService());
+                Add<IProtocolService>(new ProtocolService());
+                Add<IStepService>(new BackEnd.StepManager.Step.StepService());
                 IsInitialized = true;
             }
         }
 
-        public static void AddService<T>(T service) where T : class => Add(service, true);
-
-        private static void Add<T>(T service, bool replace) where T : class
+        private static void Add<T>(T service) where T : class
         {
             lock (Services)
-                if (replace || !Services.ContainsKey(typeof(T))) Services[typeof(T)] = service;
+                if (!Services.ContainsKey(typeof(T))) Services[typeof(T)] = service;
         }
 
         public static T GetService<T>() where T : class

@@ -39,12 +39,9 @@ namespace IXVEVO.Utt.Parser
     /// <summary>The base of a language's expression finder, made for a file's parse information or its name.</summary>
     public abstract class UttBaseExpressionFinder : IExpressionFinder
     {
-        protected UttBaseExpressionFinder(ParseInformation parseInformation) { ParseInformation = parseInformation; }
+        protected UttBaseExpressionFinder(ParseInformation parseInformation) { }
 
-        protected UttBaseExpressionFinder(string fileName) { FileName = fileName; }
-
-        protected ParseInformation ParseInformation { get; }
-        protected string FileName { get; }
+        protected UttBaseExpressionFinder(string fileName) { }
 
         public abstract ExpressionResult FindExpression(string text, int offset);
         public abstract ExpressionResult FindFullExpression(string text, int offset);

@@ -66,19 +66,9 @@ namespace IXVEVO.LR.VuGen.Dom.VuGenC
         #region ICompilationUnit
         public IList<IClass> Classes => _classes;
         public string FileName { get; set; }
-        public IUsingScope UsingScope => null;
-        public IList<IAttribute> Attributes { get; } = new List<IAttribute>();
-        public IList<IComment> DokuComments { get; } = new List<IComment>();
-        public bool ErrorsDuringCompile { get; set; }
         public IList<FoldingRegion> FoldingRegions { get; } = new List<FoldingRegion>();
-        public IClass GetInnermostClass(int caretLine, int caretColumn) => RootClass;
-        public LanguageProperties Language => null;
-        public IList<IComment> MiscComments => Comments;
         public IProjectContent ProjectContent { get; }
-        public object Tag { get; set; }
         public IList<TagComment> TagComments { get; } = new List<TagComment>();
-        public void Freeze() => IsFrozen = true;
-        public bool IsFrozen { get; private set; }
         #endregion
     }
 
@@ -132,18 +122,15 @@ namespace IXVEVO.LR.VuGen.Dom.VuGenC
         public override string ToString() => Name + "(" + string.Join(", ", Parameters) + ")";
     }
 
-    /// <summary>Where a call stands: (line, column) of its start and end, and its offsets.</summary>
+    /// <summary>Where a call stands: (line, column) of its start and end.</summary>
     public class FunctionCallLocation
     {
         public FunctionCallLocation(string fileName, Tuple<int, int> start, Tuple<int, int> end, int startOffset, int endOffset)
         {
-            FileName = fileName; Start = start; End = end; StartOffset = startOffset; EndOffset = endOffset;
+            Start = start; End = end;
         }
-        public string FileName { get; }
         public Tuple<int, int> Start { get; }
         public Tuple<int, int> End { get; }
-        public int StartOffset { get; }
-        public int EndOffset { get; }
     }
 }
 
