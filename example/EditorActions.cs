@@ -1,13 +1,17 @@
 // Delivers the editor actions given on the example's command line to the active editor, in order, and prints
 // what the editor shows after each: the completion window, the insight window, the tooltip.
+// --switch=FILE makes the view of an open file of the script the active one, as clicking its tab does, and
+// prints what the parser found in it and the error pad entries, as ScriptHost does.
 //   --caret=LINE:COL      move the caret            --type=TEXT         type the characters one by one (\n, \t)
 //   --select=LENGTH       select from the caret     --ctrl-space        press Ctrl+Space
 //   --hover=LINE:COL      hover the mouse there     --ctrl-shift-space  press Ctrl+Shift+Space
 using System;
+using System.IO;
 using System.Linq;
 using ICSharpCode.SharpDevelop;
 using ICSharpCode.SharpDevelop.Editor;
 using ICSharpCode.SharpDevelop.Editor.CodeCompletion;
+using ICSharpCode.SharpDevelop.Gui;
 using IXVEVO.Utt.CodeEditorUtils;
 
 static class EditorActions
@@ -42,6 +46,14 @@ static class EditorActions
                 case "--hover":
                     object tip = UttCodeEditor.RequestToolTip(editor, Offset(editor, value));
                     Console.WriteLine("Hover at {0}: {1}", value, tip ?? "(no tooltip)");
+                    continue;
+                case "--switch":
+                    IViewContent view = FileService.GetOpenedFile(Path.Combine(Path.GetDirectoryName(editor.FileName), value))?.CurrentView;
+                    Console.WriteLine("Switch to " + value + (view == null ? ": not open" : ""));
+                    if (view == null) continue;
+                    WorkbenchSingleton.Workbench.ActiveViewContent = view;
+                    ScriptHost.Print(view.PrimaryFileName);
+                    ScriptHost.PrintErrorPad();
                     continue;
                 default:
                     continue;

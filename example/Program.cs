@@ -47,20 +47,38 @@ static partial class Program
         foreach (string path in new[] { testPath, @"[QC-TEST];;Components\Web\LoginBC;;", @"[QC-RESOURCE];;Resources\Libs;;helpers.dll",
                                         @"[QC-ATTACH];;Subject\Web\Login\a.txt;;", @"[QC-TEST];;Subject\Web\Logout;;" })
         {
-            IBaseField item = AlmUtils.GetItemFromVPath(path);
+            IBaseField item = Find(path);
             string kind = item is ITest ? "test" : item is IComponent ? "component" : item is IQCResource ? "resource" : "attachment";
-            Console.WriteLine($"Item {path}: " + (item == null ? "not found" : kind + " " + item.ID));
+            if (item != null)
+                Console.WriteLine($"Item {path}: {kind} {item.ID}");
         }
-        Console.WriteLine("Test 2 is at " + AlmUtils.GetTestVirtualPath(2));
+        string checkoutPath = AlmUtils.GetTestVirtualPath(2);
+        Console.WriteLine(checkoutPath == null ? "Test 2: not found" : "Test 2 is at " + checkoutPath);
 
         IUttVersionCommandHelper helper = UttVersionCmdHelperService.Instance.GetVersionCommandHelper("C");
-        ITest test = AlmUtils.GetTest(2);
-        helper.ExecuteCheckOutCommand(test, false, "Demo change");
-        helper.ExecuteCheckInCommand(test, false, "Demo change done");
-        helper.ExecuteViewHistoryCommand(test);
-        helper.ExecuteCheckOutCommand(AlmUtils.GetItemFromVPath(@"[QC-TEST];;Subject\Web\Old\Login;;"), false, "");
-        helper.ExecuteCheckOutCommand(AlmUtils.GetItemFromVPath(@"[QC-RESOURCE];;Resources;;common.dll"), false, "New entry point");
-        helper.ExecuteUndoCheckOutCommand(AlmUtils.GetItemFromVPath(@"[QC-RESOURCE];;Resources;;common.dll"));
+        if (checkoutPath != null)
+        {
+            ITest test = AlmUtils.GetTest(2);
+            helper.ExecuteCheckOutCommand(test, false, "Demo change");
+            helper.ExecuteCheckInCommand(test, false, "Demo change done");
+            helper.ExecuteViewHistoryCommand(test);
+        }
+        if (Find(@"[QC-TEST];;Subject\Web\Old\Login;;") is IBaseField oldLogin)
+            helper.ExecuteCheckOutCommand(oldLogin, false, "");
+        if (Find(@"[QC-RESOURCE];;Resources;;common.dll") is IBaseField resource)
+        {
+            helper.ExecuteCheckOutCommand(resource, false, "New entry point");
+            helper.ExecuteUndoCheckOutCommand(resource);
+        }
+    }
+
+    /// <summary>The item at an ALM path; a path that finds nothing is reported.</summary>
+    static IBaseField Find(string path)
+    {
+        IBaseField item = AlmUtils.GetItemFromVPath(path);
+        if (item == null)
+            Console.WriteLine($"Item {path}: not found");
+        return item;
     }
 }
 

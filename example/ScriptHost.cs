@@ -4,6 +4,7 @@
 // found in the active file and the error pad entries, and hands the editor actions to EditorActions.
 //   --script=FOLDER   the script folder     --open=FILE   open a file of the script (repeatable; the last stays active)
 //   --c-parser=off    the "Enable C language parser" setting off
+//   --code-completion=off, --method-insight=off   the code-completion and method-insight settings off
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -35,6 +36,10 @@ static class ScriptHost
         VuGenServiceManager.Initialize();
         if (Values(args, "--c-parser").Contains("off"))
             VuGenServiceManager.GetService<IVugenConfigurationService>().Parser.EnableCLanguageParser = false;
+        if (Values(args, "--code-completion").Contains("off"))
+            VuGenServiceManager.GetService<IVugenConfigurationService>().CodeCompletionSettings.EnableCodeCompletion = false;
+        if (Values(args, "--method-insight").Contains("off"))
+            VuGenServiceManager.GetService<IVugenConfigurationService>().CodeCompletionSettings.MethodInsightEnabled = false;
         IVuGenScript script = VuGenServiceManager.GetService<IVuGenProjectService>().OpenScript(folder);
         Console.WriteLine("Script {0}: actions {1}; extra files {2}", folder, Names(script.GetActions(false)), Names(script.GetExtraFiles(false)));
         ParserService.ParseInformationUpdated += (sender, e) => Console.WriteLine("  parsed {0}: {1}", Path.GetFileName(e.FileName),
@@ -48,14 +53,19 @@ static class ScriptHost
         IViewContent active = WorkbenchSingleton.Workbench.ActiveViewContent;
         if (active != null)
             Print(active.PrimaryFileName);
-        Console.WriteLine("Error pad:");
-        foreach (Task task in UttErrorService.Instance.Tasks)
-            Console.WriteLine("  {0} {1}({2},{3}): {4}", task.Category.Name, Path.GetFileName(task.FileName), task.Line, task.Column, task.Description);
+        PrintErrorPad();
         // Hook for the editor part of the example (example/EditorActions.cs).
         EditorActions.Run(args);
     }
 
-    static void Print(string fileName)
+    public static void PrintErrorPad()
+    {
+        Console.WriteLine("Error pad:");
+        foreach (Task task in UttErrorService.Instance.Tasks)
+            Console.WriteLine("  {0} {1}({2},{3}): {4}", task.Category.Name, Path.GetFileName(task.FileName), task.Line, task.Column, task.Description);
+    }
+
+    public static void Print(string fileName)
     {
         var unit = ParserService.GetExistingParseInformation(fileName)?.CompilationUnit as VuGenCCompilationUnit;
         Console.WriteLine("== {0}: {1}", Path.GetFileName(fileName), State(unit));

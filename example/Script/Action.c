@@ -1,5 +1,5 @@
 #include "globals.h"
-
+#include "types.h"
 /* Action: opens the home page,
    logs in and counts the items. */
 typedef char *text_t;

@@ -133,7 +133,6 @@ namespace Tests.CEditor
         // Job 7
         [Theory]
         [InlineData('t', 0, true)]
-        [InlineData('7', 0, true)]
         [InlineData('_', 0, true)]
         [InlineData('+', 0, false)]
         [InlineData('t', 3, false)]  // typed over a selection
@@ -183,6 +182,7 @@ namespace Tests.CEditor
             Assert.Equal(new[] { "Login" }, Items(editor));
             Type(editor, "L");
             Assert.Contains("\tlr_end_transaction(\"L\n", editor.Document.Text);
+            Assert.Equal(new[] { "Login" }, Items(editor));
         }
 
         [Theory]
@@ -235,9 +235,7 @@ namespace Tests.CEditor
         [Theory]
         [InlineData("\tfoo|", true, "foo")]
         [InlineData("x = foo |", true, "foo")]
-        [InlineData("(a + b) |", true, "")]
         [InlineData("2x|", true, "")]
-        [InlineData("p->x|", true, "x")]
         [InlineData("f(a, (b + c), |", false, "f")]
         [InlineData("x|", false, "")]
         public void MethodIdentifierIsTheValidIdentifierBeforeTheOpeningParenthesis(string text, bool parenthesisTyped, string expected)

@@ -85,7 +85,7 @@ namespace Tests.CScript
         public void Job3_HeaderIsPreprocessedItsTypedefsReachIncludersAndUnsavedEditsAreRead()
         {
             string dir = Script(("Action.c", "#include \"types.h\"\nAction()\n{\n\treturn 0;\n}\n"),
-                                ("types.h", "#include \"base.h\"\n#define INT_TYPE int\ntypedef INT_TYPE my_int;\n"),
+                                ("types.h", "#include \"lrun.h\"\n#include \"base.h\"\n#define INT_TYPE int\ntypedef INT_TYPE my_int;\n"),
                                 ("base.h", "typedef long base_t;\n"));
             string action = Path.Combine(dir, "Action.c"), header = Path.Combine(dir, "types.h");
             var actionView = Open(action);

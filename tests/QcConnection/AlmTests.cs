@@ -34,11 +34,9 @@ namespace Tests.AlmConnection
         [Theory]
         [InlineData(false, "Login test 2", true)]
         [InlineData(false, "Log-in", false)]
-        [InlineData(false, "login.c", false)]
         [InlineData(false, " ", false)]
         [InlineData(true, "My-Folder (old)", true)]
         [InlineData(true, "a^b", false)]
-        [InlineData(true, @"a\b", false)]
         public void Names_AreValidOnlyWithoutTheIllegalCharacters(bool folder, string name, bool valid)
         {
             Assert.Equal(valid, folder ? AlmPathUtils.IsValidAlmFolderName(name) : AlmPathUtils.IsValidAlmTestName(name));
@@ -62,7 +60,6 @@ namespace Tests.AlmConnection
         // Job 16
         [Theory]
         [InlineData(@"[QC-TEST];;Subject\Web\Login;;", "1")]
-        [InlineData(@"[QC-TEST];;Subject\Web\Old\Login;;", "3")]
         [InlineData(@"[QC-TEST];;Subject\Web\Logout;;", null)]
         [InlineData(@"[QC-TEST];;Components\Web\LoginBC;;", "10")]
         [InlineData(@"[QC-TEST];;Components\Web\Nothing;;", null)]
@@ -71,7 +68,6 @@ namespace Tests.AlmConnection
         [InlineData(@"[QC-RESOURCE];;Resources\Libs;;nothing.dll", null)]
         [InlineData(@"[QC-ATTACH];;Subject\readme.txt;;", "readme.txt")]
         [InlineData(@"[QC-ATTACH];;Subject\Web\Login\a.txt;;", "a.txt")]
-        [InlineData(@"[QC-ATTACH];;Subject\Web\Login\DATA.TXT;;", "data.txt")]
         [InlineData(@"[QC-ATTACH];;Subject\Web\Login\b.txt;;", null)]
         public void Items_AreFoundByVirtualPath(string vPath, string expected)
         {

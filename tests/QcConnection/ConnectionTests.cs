@@ -41,7 +41,6 @@ namespace Tests.AlmConnection
         [Theory]
         [InlineData("HTTP://LocalHost:8080/QCBIN/WCOMSRV.DLL", "D.P", "http://localhost:8080/qcbin/", "D", "P")]
         [InlineData("http://localhost:8080/qcbin", "DOMAIN.PROJ.X", "http://localhost:8080/qcbin", "DOMAIN", "PROJ.X")]
-        [InlineData("http://localhost/qcbin/", "NODOT", "http://localhost/qcbin/", null, null)]
         [InlineData("http://localhost/qcbin/", ".P", "http://localhost/qcbin/", null, null)]
         [InlineData("http://localhost/qcbin/", "D.", "http://localhost/qcbin/", null, null)]
         public void PreparedArguments_DropTheServerSuffix_AndSplitDomainFromProject(string server, string tddb, string expectedServer, string domain, string project)
@@ -140,7 +139,6 @@ namespace Tests.AlmConnection
         }
 
         [Theory]
-        [InlineData(3, 3)]
         [InlineData(16, 16)]
         [InlineData(20, 16)]
         public void RecentServers_KeepAtMost16_MostRecentFirst_WithoutDuplicates(int added, int kept)

@@ -258,19 +258,22 @@ enumerator
 	| IDENTIFIER '=' constant_expression
 	;
 
+/* A parenthesised declarator with a pointer, as in "int (*cmp)(int a, int b)", keeps its pointer: it
+   stays the whole declarator (a pointer variable), and the suffixes and pointer around it, which give
+   the type it points to, are dropped. */
 declarator
-	: pointer direct_declarator     { $$ = new AstCDeclarator((AstCPointerDeclarator)$1, (AstCDirectDeclarator)$2, @$); }
-	| direct_declarator             { $$ = new AstCDeclarator(null, (AstCDirectDeclarator)$1, @$); }
+	: pointer direct_declarator     { $$ = $2 is AstCDeclarator ? $2 : new AstCDeclarator((AstCPointerDeclarator)$1, (AstCDirectDeclarator)$2, @$); }
+	| direct_declarator             { $$ = $1 is AstCDeclarator ? $1 : new AstCDeclarator(null, (AstCDirectDeclarator)$1, @$); }
 	;
 
 direct_declarator
 	: IDENTIFIER                                        { $$ = new AstCTypeDeclarator(((AstCIdentifier)$1).Name); }
-	| '(' declarator ')'                                { $$ = ((AstCDeclarator)$2).DirectDeclarator; }
-	| direct_declarator '[' constant_expression ']'     { $$ = new AstCArrayDeclarator((AstCDirectDeclarator)$1, @$); }
-	| direct_declarator '[' ']'                         { $$ = new AstCArrayDeclarator((AstCDirectDeclarator)$1, @$); }
-	| direct_declarator '(' parameter_type_list ')'     { $$ = new AstCFunctionDeclarator((AstCDirectDeclarator)$1, (AstCParameterList)$3, @$); }
-	| direct_declarator '(' identifier_list ')'         { $$ = new AstCFunctionDeclarator((AstCDirectDeclarator)$1, (AstCParameterList)$3, @$); }
-	| direct_declarator '(' ')'                         { $$ = new AstCFunctionDeclarator((AstCDirectDeclarator)$1, new AstCParameterList(), @$); }
+	| '(' declarator ')'                                { $$ = ((AstCDeclarator)$2).Pointer != null ? $2 : ((AstCDeclarator)$2).DirectDeclarator; }
+	| direct_declarator '[' constant_expression ']'     { $$ = $1 is AstCDeclarator ? $1 : new AstCArrayDeclarator((AstCDirectDeclarator)$1, @$); }
+	| direct_declarator '[' ']'                         { $$ = $1 is AstCDeclarator ? $1 : new AstCArrayDeclarator((AstCDirectDeclarator)$1, @$); }
+	| direct_declarator '(' parameter_type_list ')'     { $$ = $1 is AstCDeclarator ? $1 : new AstCFunctionDeclarator((AstCDirectDeclarator)$1, (AstCParameterList)$3, @$); }
+	| direct_declarator '(' identifier_list ')'         { $$ = $1 is AstCDeclarator ? $1 : new AstCFunctionDeclarator((AstCDirectDeclarator)$1, (AstCParameterList)$3, @$); }
+	| direct_declarator '(' ')'                         { $$ = $1 is AstCDeclarator ? $1 : new AstCFunctionDeclarator((AstCDirectDeclarator)$1, new AstCParameterList(), @$); }
 	;
 
 pointer

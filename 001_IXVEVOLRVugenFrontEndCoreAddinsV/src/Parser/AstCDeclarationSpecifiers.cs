@@ -3,21 +3,18 @@ using System.Linq;
 
 namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser {
 	/// <summary>
-	/// The storage classes, type specifiers and type qualifiers of a declaration, each kept in its own
-	/// list and, in source order, as children.
+	/// The storage classes, type specifiers and type qualifiers of a declaration, all of them children in
+	/// source order; the storage classes and type specifiers are also kept in their own lists.
 	/// </summary>
 	internal class AstCDeclarationSpecifiers : AstAbstractCNode {
 		public AstCDeclarationSpecifiers() {
 			StorageClassSpecifiers = new List<AstCStorageClassSpecifier>();
 			TypeSpecifiers = new List<AstCTypeSpecifier>();
-			TypeQualifiers = new List<AstCTypeQualifier>();
 		}
 
 		public IList<AstCStorageClassSpecifier> StorageClassSpecifiers { get; private set; }
 
 		public IList<AstCTypeSpecifier> TypeSpecifiers { get; private set; }
-
-		public IList<AstCTypeQualifier> TypeQualifiers { get; private set; }
 
 		public bool IsTypedef {
 			get { return StorageClassSpecifiers.Any(s => s.StorageClass == AstCStorageClassSpecifier.CStorageClass.Typedef); }
@@ -28,8 +25,6 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser {
 				StorageClassSpecifiers.Add((AstCStorageClassSpecifier)childNode);
 			else if (childNode is AstCTypeSpecifier)
 				TypeSpecifiers.Add((AstCTypeSpecifier)childNode);
-			else if (childNode is AstCTypeQualifier)
-				TypeQualifiers.Add((AstCTypeQualifier)childNode);
 			base.AddChild(childNode);
 		}
 

@@ -7,14 +7,11 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser {
 		public AstCInitDeclarator(AstCDeclarator declarator, IAstCNode initializer, AnsiCLocation location)
 			: base(location) {
 			Declarator = declarator;
-			Initializer = initializer;
 			AddChild(declarator);
 			if (initializer != null)
 				AddChild(initializer);
 		}
 
 		public AstCDeclarator Declarator { get; private set; }
-
-		public IAstCNode Initializer { get; private set; }
 	}
 }

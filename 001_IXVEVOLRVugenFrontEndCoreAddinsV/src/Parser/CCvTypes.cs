@@ -63,14 +63,8 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
         public AstCAssignmentExpression(IAstCNode left, AstCAssignmentOperator assignmentOperator, IAstCNode right, AnsiCLocation location)
             : base(location, left, assignmentOperator, right)
         {
-            Left = left;
-            Operator = assignmentOperator;
             Right = right;
         }
-
-        public IAstCNode Left { get; private set; }
-
-        public AstCAssignmentOperator Operator { get; private set; }
 
         public IAstCNode Right { get; private set; }
 

@@ -271,7 +271,6 @@ namespace Mercury.TD.Client.Ota.QC9
         {
             Folder = folder;
             this.history = history;
-            Fields["CO_ID"] = id;
             Fields["CO_NAME"] = name;
             Fields["CO_FOLDER_ID"] = folder.ID;
             Fields["CO_IS_OBSOLETE"] = obsolete;
@@ -293,7 +292,6 @@ namespace Mercury.TD.Client.Ota.QC9
             Path = parent == null ? name : parent.Path + "\\" + name;
             Fields["RFO_ID"] = id;
             Fields["RFO_NAME"] = name;
-            Fields["RFO_PARENT_ID"] = ParentId;
         }
 
         public string Name { get; }
@@ -312,8 +310,6 @@ namespace Mercury.TD.Client.Ota.QC9
             Name = name;
             ParentId = (int)folder.ID;
             this.history = history;
-            Fields["RSC_ID"] = id;
-            Fields["RSC_NAME"] = name;
         }
 
         public string Name { get; }

@@ -137,7 +137,7 @@ namespace ICSharpCode.Core
         }
     }
 
-    /// <summary>One loaded manifest; creates objects from the assemblies it imports (or any loaded assembly).</summary>
+    /// <summary>One loaded manifest; creates objects from the assemblies it imports (host classes from the host's own assembly).</summary>
     public class AddIn
     {
         internal readonly List<string> Imports = new List<string>();
@@ -169,7 +169,7 @@ namespace ICSharpCode.Core
         {
             if (string.IsNullOrEmpty(className))
                 return null;
-            return ImportedAssemblies().Concat(AppDomain.CurrentDomain.GetAssemblies())
+            return ImportedAssemblies().Append(typeof(AddIn).Assembly)
                 .Select(a => a.GetType(className, false)).FirstOrDefault(t => t != null);
         }
 
@@ -268,6 +268,6 @@ namespace ICSharpCode.Core
     {
         /// <summary>Where the host keeps its settings files; a folder under the user's config folder unless set.</summary>
         public static string ConfigDirectory { get; set; } =
-            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "UttHost");
+            Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "UttHost");
     }
 }

@@ -73,15 +73,22 @@ namespace IXVEVO.Utt.CodeEditorUtils
             return editor != null && GetCodeCompletionBindings(editor.FileName).Count > 0;
         }
 
-        /// <summary>A key typed in the editor: the bindings see it first; unless one takes it, it replaces the selection.</summary>
+        /// <summary>
+        /// A key typed in the editor. An open completion window takes a letter, digit or '_' into the text (it
+        /// narrows to the word) and closes on any other key. With no window open the bindings see the key first;
+        /// unless one takes it, it replaces the selection.
+        /// </summary>
         public static void TypeChar(ITextEditor editor, char ch)
         {
+            if (editor.ActiveCompletionWindow != null && !char.IsLetterOrDigit(ch) && ch != '_')
+                editor.ActiveCompletionWindow.Close();
             CodeCompletionKeyPressResult result = CodeCompletionKeyPressResult.None;
-            foreach (ICodeCompletionBinding binding in GetCodeCompletionBindings(editor.FileName))
-            {
-                result = binding.HandleKeyPress(editor, ch);
-                if (result != CodeCompletionKeyPressResult.None) break;
-            }
+            if (editor.ActiveCompletionWindow == null)
+                foreach (ICodeCompletionBinding binding in GetCodeCompletionBindings(editor.FileName))
+                {
+                    result = binding.HandleKeyPress(editor, ch);
+                    if (result != CodeCompletionKeyPressResult.None) break;
+                }
             if (result == CodeCompletionKeyPressResult.CompletedIncludingKeyPress || result == CodeCompletionKeyPressResult.EatKey)
                 return;
             if (editor.SelectionLength > 0)

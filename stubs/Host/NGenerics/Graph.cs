@@ -1,6 +1,5 @@
-// Stand-in for the NGenerics library: the graph (vertices, directed or undirected edges, breadth-first
-// traversal, path search) and the tracking visitor that the C add-in's HeadersManager uses for include
-// dependencies.
+// Stand-in for the NGenerics library: the directed graph (vertices, edges, breadth-first traversal, path
+// search) and the tracking visitor that the C add-in's HeadersManager uses for include dependencies.
 using System.Collections.Generic;
 using System.Linq;
 using NGenerics.Visitors;
@@ -39,7 +38,7 @@ namespace NGenerics.DataStructures.General
         /// <summary>Every edge that touches this vertex, in either direction.</summary>
         public IList<Edge<T>> IncidentEdges => Incident.AsReadOnly();
 
-        /// <summary>The edges leaving this vertex (all touching edges in an undirected graph).</summary>
+        /// <summary>The edges leaving this vertex.</summary>
         public IList<Edge<T>> EmanatingEdges => Emanating.AsReadOnly();
 
         public override string ToString() => Data?.ToString();
@@ -54,9 +53,6 @@ namespace NGenerics.DataStructures.General
 
         public Vertex<T> FromVertex { get; }
         public Vertex<T> ToVertex { get; }
-
-        /// <summary>The end of the edge that is not the given vertex.</summary>
-        internal Vertex<T> GetPartnerVertex(Vertex<T> vertex) => vertex == FromVertex ? ToVertex : FromVertex;
     }
 
     public class Graph<T>
@@ -64,9 +60,9 @@ namespace NGenerics.DataStructures.General
         private readonly List<Vertex<T>> _vertices = new List<Vertex<T>>();
         private readonly List<Edge<T>> _edges = new List<Edge<T>>();
 
-        public Graph(bool isDirected) { IsDirected = isDirected; }
+        /// <summary>Every graph here is directed: its callers pass true.</summary>
+        public Graph(bool isDirected) { }
 
-        public bool IsDirected { get; }
         public ICollection<Vertex<T>> Vertices => _vertices.AsReadOnly();
 
         public void AddVertex(Vertex<T> vertex) => _vertices.Add(vertex);
@@ -94,16 +90,12 @@ namespace NGenerics.DataStructures.General
             from.Incident.Add(edge);
             from.Emanating.Add(edge);
             if (to != from) to.Incident.Add(edge);
-            if (!IsDirected && to != from) to.Emanating.Add(edge);
             return edge;
         }
 
-        /// <summary>The edge from one value to another (either way round when undirected), or null.</summary>
-        public Edge<T> GetEdge(T from, T to)
-        {
-            return _edges.FirstOrDefault(e => Equals(e.FromVertex.Data, from) && Equals(e.ToVertex.Data, to)
-                || !IsDirected && Equals(e.FromVertex.Data, to) && Equals(e.ToVertex.Data, from));
-        }
+        /// <summary>The edge from one value to another, or null.</summary>
+        public Edge<T> GetEdge(T from, T to) =>
+            _edges.FirstOrDefault(e => Equals(e.FromVertex.Data, from) && Equals(e.ToVertex.Data, to));
 
         public bool RemoveEdge(Vertex<T> from, Vertex<T> to)
         {
@@ -134,8 +126,7 @@ namespace NGenerics.DataStructures.General
                 visitor.Visit(vertex);
                 foreach (var edge in vertex.Emanating)
                 {
-                    var next = edge.GetPartnerVertex(vertex);
-                    if (seen.Add(next)) queue.Enqueue(next);
+                    if (seen.Add(edge.ToVertex)) queue.Enqueue(edge.ToVertex);
                 }
             }
         }

@@ -1,7 +1,8 @@
 // Stand-in for the SharpDevelop workbench services the C script add-in calls (ICSharpCode.SharpDevelop):
 // file names, text buffers, the parser interface, the parser service (runs the parser that an add-in
-// manifest registers for the file's extension under /Workspace/Parser and keeps the result per file),
-// the file service's opened files, and the AddRange extension.
+// manifest registers for the file's extension under /Workspace/Parser and keeps the result per file; a
+// parser's failure goes to the exception handler), the file service's opened files, and the AddRange
+// extension.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +12,7 @@ using ICSharpCode.SharpDevelop.Dom;
 using ICSharpCode.SharpDevelop.Editor;
 using ICSharpCode.SharpDevelop.Gui;
 using ICSharpCode.SharpDevelop.Project;
+using IXVEVO.Utt.ErrorHandling;
 
 namespace ICSharpCode.SharpDevelop
 {
@@ -132,7 +134,18 @@ namespace ICSharpCode.SharpDevelop
             {
                 entry.Parser ??= CreateParser(fileName);
                 if (entry.Parser == null) return null;
-                ICompilationUnit unit = entry.Parser.Parse(CurrentProjectContent, fileName, fileContent);
+                ICompilationUnit unit;
+                try
+                {
+                    unit = entry.Parser.Parse(CurrentProjectContent, fileName, fileContent);
+                }
+                catch (Exception ex)
+                {
+                    // The host parses in the background: a parser's failure goes to the exception
+                    // handler, and the file keeps its last result.
+                    UttExceptionHandler.HandleFrontEndException(ex, "Parser service", fileName);
+                    return null;
+                }
                 CurrentProjectContent.UpdateCompilationUnit(entry.Info?.CompilationUnit, unit, fileName);
                 info = entry.Info = unit == null ? null : new ParseInformation(unit);
             }

@@ -152,7 +152,8 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 				function = functionDefinition.Children[0].Accept(this, info) as IUttMethod;
 			}
 			// Children are visited again with the function as scope so that locals and nested
-			// calls in the body are attached to this method.
+			// calls in the body are attached to this method. The declarator child is not visited
+			// a second time: AstCFunctionDefinition.AcceptChildren skips it.
 			functionDefinition.AcceptChildren(this, new AstCFunctionDefinitionInfo(function, data));
 			return function;
 		}

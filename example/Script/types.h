@@ -1,0 +1,2 @@
+/* the script's own types */
+typedef unsigned int flags_t;
