@@ -34,12 +34,13 @@ static class ScriptHost
         string folder = Values(args, "--script").FirstOrDefault();
         if (folder == null) return;
         VuGenServiceManager.Initialize();
+        IVugenConfigurationService configuration = VuGenServiceManager.GetService<IVugenConfigurationService>();
         if (Values(args, "--c-parser").Contains("off"))
-            VuGenServiceManager.GetService<IVugenConfigurationService>().Parser.EnableCLanguageParser = false;
+            configuration.Parser.EnableCLanguageParser = false;
         if (Values(args, "--code-completion").Contains("off"))
-            VuGenServiceManager.GetService<IVugenConfigurationService>().CodeCompletionSettings.EnableCodeCompletion = false;
+            configuration.CodeCompletionSettings.EnableCodeCompletion = false;
         if (Values(args, "--method-insight").Contains("off"))
-            VuGenServiceManager.GetService<IVugenConfigurationService>().CodeCompletionSettings.MethodInsightEnabled = false;
+            configuration.CodeCompletionSettings.MethodInsightEnabled = false;
         IVuGenScript script = VuGenServiceManager.GetService<IVuGenProjectService>().OpenScript(folder);
         Console.WriteLine("Script {0}: actions {1}; extra files {2}", folder, Names(script.GetActions(false)), Names(script.GetExtraFiles(false)));
         ParserService.ParseInformationUpdated += (sender, e) => Console.WriteLine("  parsed {0}: {1}", Path.GetFileName(e.FileName),
