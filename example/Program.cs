@@ -72,10 +72,18 @@ static partial class Program
         }
     }
 
-    /// <summary>The item at an ALM path; a path that finds nothing is reported.</summary>
+    /// <summary>The item at an ALM path; a path that finds nothing, or an attachment whose test is missing, is reported.</summary>
     static IBaseField Find(string path)
     {
-        IBaseField item = AlmUtils.GetItemFromVPath(path);
+        IBaseField item;
+        try
+        {
+            item = AlmUtils.GetItemFromVPath(path);
+        }
+        catch (ApplicationException)
+        {
+            item = null;
+        }
         if (item == null)
             Console.WriteLine($"Item {path}: not found");
         return item;
