@@ -148,14 +148,24 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
             }
 
             // Then we backtrack the text until we find an opening parenthesis, and
-            // extract the current identifier before it.
+            // extract the current identifier before it. A parenthesis closed before the caret,
+            // such as that of an earlier call or of "(a + b)", is skipped with its contents.
+            Int32 closedParentheses = 0;
             for (Int32 currentOffset = startOffset - 1; currentOffset > 0; currentOffset--)
             {
                 char currentCharacter = editor.Document.GetCharAt(currentOffset);
-                if (currentCharacter == '(')
+                if (currentCharacter == ')')
                 {
-                    // Each '(' is tried in turn going back; one not preceded by a valid
-                    // identifier, such as "(a + b)", is passed over and the scan continues.
+                    closedParentheses++;
+                }
+                else if (currentCharacter == '(' && closedParentheses > 0)
+                {
+                    closedParentheses--;
+                }
+                else if (currentCharacter == '(')
+                {
+                    // Each open '(' is tried in turn going back; one not preceded by a valid
+                    // identifier, such as "x = (a + ", is passed over and the scan continues.
                     VuGenCExpressionResult identifierExpressionResult = CreateIdentifierExpressionResult(editor, currentOffset - 1);
 
                     if (!identifierExpressionResult.IsEmpty)
@@ -178,10 +188,9 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
         private static VuGenCExpressionResult CreateIdentifierExpressionResult(ITextEditor editor, Int32 offset)
         {
             IDocument document = editor.Document;
-            Int32 startOffset = DocumentUtilitites.FindPrevWordStart(document, offset);
-            // A -1 start is clamped to 0 for the read, but the length and the stored start still
-            // use the unclamped value.
-            String expression = document.GetText(startOffset == -1 ? 0 : startOffset, offset - startOffset + 1);
+            // A -1 start is clamped to 0, for the read, the length and the stored start alike.
+            Int32 startOffset = Math.Max(DocumentUtilitites.FindPrevWordStart(document, offset), 0);
+            String expression = document.GetText(startOffset, offset - startOffset + 1);
             VuGenCExpressionResult identifierExpressionResult = new VuGenCExpressionResult(expression, startOffset, offset);
 
             // Text such as ") " or a number before '(' does not form an identifier and yields

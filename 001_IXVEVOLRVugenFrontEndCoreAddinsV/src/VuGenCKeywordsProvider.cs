@@ -393,13 +393,14 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                     return;
                 }
 
-                // The field is assigned before it is filled, so a reader that skips the lock can
-                // see a dictionary that is only partly filled.
-                keywordsDictionary = new Dictionary<String, KeywordEntry>(keywordStrings.Length);
+                // The field is assigned only once the dictionary is filled, so a reader that skips
+                // the lock never sees a dictionary that is only partly filled.
+                var filledDictionary = new Dictionary<String, KeywordEntry>(keywordStrings.Length);
                 foreach (String keyword in keywordStrings)
                 {
-                    keywordsDictionary.Add(keyword, new KeywordEntry(keyword));
+                    filledDictionary.Add(keyword, new KeywordEntry(keyword));
                 }
+                keywordsDictionary = filledDictionary;
             }
         }
 

@@ -103,9 +103,11 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
 
         private static void DocumentTextChanged(object sender, EventArgs e)
         {
-            IViewContent viewContent = WorkbenchSingleton.Workbench.ActiveViewContent;
-            // The file marked dirty is the one in the active view when the event fires.
-            HeadersManager.Instance.MarkDirty(viewContent.PrimaryFileName);
+            // The file marked dirty is the one whose document changed, whichever view is active.
+            IViewContent viewContent = WorkbenchSingleton.Workbench.ViewContentCollection.FirstOrDefault(
+                view => UttCodeEditor.GetAvalonTextArea(view) != null && UttCodeEditor.GetAvalonTextArea(view).Document == sender);
+            if (viewContent != null)
+                HeadersManager.Instance.MarkDirty(viewContent.PrimaryFileName);
         }
 
         private static void ViewContentDisposed(object sender, EventArgs eventArgs)
@@ -164,9 +166,9 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
         private VuGenCCompilationUnit _emptyCompilationUnit;
         public ICompilationUnit Parse(IProjectContent projectContent, string filePath, ITextBuffer fileContent)
         {
-            // One compilation unit is created lazily and reused across calls. Later parses replace
-            // it only when they succeed.
-            if (_tempLastCompilationUnit == null)
+            // One compilation unit is created lazily and reused across calls for the same file.
+            // Later parses replace it only when they succeed.
+            if (_tempLastCompilationUnit == null || _tempLastCompilationUnit.FileName != filePath)
                 _tempLastCompilationUnit = new VuGenCCompilationUnit(projectContent, filePath);
 
             var configService = VuGenServiceManager.GetService<IVugenConfigurationService>();
@@ -309,9 +311,9 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
             var oldParseInf = ParserService.GetExistingParseInformation(projectContent, filePath);
             var am = HeadersManager.Instance;
 
-            // If the header is already known to the headers manager and has parse information, the
-            // previous result is reused without parsing again.
-            if (am.DoesExist(filePath) && oldParseInf != null && oldParseInf.CompilationUnit != null)
+            // If the header is already known to the headers manager, has no unparsed edits and has
+            // parse information, the previous result is reused without parsing again.
+            if (am.DoesExist(filePath) && !am.IsDirty(filePath) && oldParseInf != null && oldParseInf.CompilationUnit != null)
             {
                 success = ((VuGenCompilationUnit)oldParseInf.CompilationUnit).IsLastParsingSucceed;
             }
@@ -344,40 +346,46 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
             // directory, so this path equals filePath.
             var parentFilePath = (currentFile != null && currentFile.IsDirty) ? Path.Combine(includeFolder, filename) : filePath;
 
-            // Headers are resolved from the script directory. Dirty headers come from the
-            // temporary folder.
-            CPreprocessor.Run(parentFilePath, preProcessedFile, includeFolder, new List<string>() { directoryPath }, true, true, true);
-            using (FileStream fs = File.OpenRead(preProcessedFile))
-            using (MemoryStream content = new MemoryStream())
-            {
-                // The length is set first so that GetBuffer is large enough for the whole file.
-                // The stream position stays at 0 for the parser.
-                content.SetLength(fs.Length);
-
-                fs.Read(content.GetBuffer(), 0, (int)fs.Length);
-                try
-                {
-                    success = _cParser.ParserFile(preProcessedFile, content);
-                }
-                catch
-                {
-                    success = false;
-                }
-            }
-
+            // The temporary files are removed even when the preprocessor or the read fails.
             try
             {
-                // Only the temporary "Preprocessor" folder is removed, never the script directory
-                // itself. The preprocessed output is removed every time.
-                if (!includeFolder.Equals(directoryPath))
-                    Directory.Delete(includeFolder, true);
+                // Headers are resolved from the script directory. Dirty headers come from the
+                // temporary folder.
+                CPreprocessor.Run(parentFilePath, preProcessedFile, includeFolder, new List<string>() { directoryPath }, true, true, true);
+                using (FileStream fs = File.OpenRead(preProcessedFile))
+                using (MemoryStream content = new MemoryStream())
+                {
+                    // The length is set first so that GetBuffer is large enough for the whole file.
+                    // The stream position stays at 0 for the parser.
+                    content.SetLength(fs.Length);
 
-                if (File.Exists(preProcessedFile))
-                    File.Delete(preProcessedFile);
+                    fs.Read(content.GetBuffer(), 0, (int)fs.Length);
+                    try
+                    {
+                        success = _cParser.ParserFile(preProcessedFile, content);
+                    }
+                    catch
+                    {
+                        success = false;
+                    }
+                }
             }
-            catch (IOException ioe)
+            finally
             {
-                Log.VuGen.Warn(ExceptionFormatter.FormatException("Cannot remove files: ", ioe));
+                try
+                {
+                    // Only the temporary "Preprocessor" folder is removed, never the script directory
+                    // itself. The preprocessed output is removed every time.
+                    if (!includeFolder.Equals(directoryPath))
+                        Directory.Delete(includeFolder, true);
+
+                    if (File.Exists(preProcessedFile))
+                        File.Delete(preProcessedFile);
+                }
+                catch (IOException ioe)
+                {
+                    Log.VuGen.Warn(ExceptionFormatter.FormatException("Cannot remove files: ", ioe));
+                }
             }
 
             return success;
@@ -725,6 +733,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
 
         private static bool LockFile(string filePath)
         {
+            FileLocker fileLocker;
             lock (Sync)
             {
                 if (!LockFiles.ContainsKey(filePath))
@@ -732,14 +741,15 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                     LockFiles.Add(filePath, new FileLocker(filePath));
                 }
 
-                LockFiles[filePath].Add();
+                fileLocker = LockFiles[filePath];
+                fileLocker.Add();
             }
 
             // The per-file lock is taken outside Sync, so a thread waiting here for one file never
             // holds Sync and never blocks LockFile or ReleaseFile for other files. Because the
             // counter was raised first, the entry stays in LockFiles while this thread waits. This
             // method always returns true, so the failure branch in Parse is never reached from it.
-            SafeLocker.Lock(LockFiles[filePath]);
+            SafeLocker.Lock(fileLocker);
 
             return true;
         }

@@ -434,7 +434,8 @@ namespace IXVEVO.Utt.QcConnection
             }
 
 
-            testFilter[TestName] = testName;
+            // The name is quoted so that spaces and operators in it are matched as plain text.
+            testFilter[TestName] = "\"" + testName + "\"";
             // The subject value is wrapped in '^' characters before it is set on the filter, for
             // example Subject\A becomes ^Subject\A^.
             testFilter[TestSubject] = "^" + testSubject + "^";            

@@ -236,7 +236,8 @@ namespace Tests.CEditor
         [InlineData("\tfoo|", true, "foo")]
         [InlineData("x = foo |", true, "foo")]
         [InlineData("2x|", true, "")]
-        [InlineData("f(a, (b + c), |", false, "f")]
+        [InlineData("f(a, g(b + c), |", false, "f")]
+        [InlineData("g(b);\n|", false, "")]  // after a closed call
         [InlineData("x|", false, "")]
         public void MethodIdentifierIsTheValidIdentifierBeforeTheOpeningParenthesis(string text, bool parenthesisTyped, string expected)
         {

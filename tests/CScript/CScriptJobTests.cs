@@ -99,6 +99,12 @@ namespace Tests.CScript
 
             Assert.Contains("other_t", HeadersManager.Instance.GetIncludedTypes(action));
             Assert.DoesNotContain("other_t", File.ReadAllText(header));
+
+            // Typed into the header again, then parsed again while it is open.
+            WorkbenchSingleton.Workbench.ActiveViewContent = view;
+            view.TextEditor.Document.Insert(0, "typedef char third_t;\n");
+            ParserService.ParseFile(header);
+            Assert.Contains("third_t", HeadersManager.Instance.GetIncludeFileTypes(header));
             Assert.Equal(new[] { "Action.c", "base.h", "types.h" }, Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).OrderBy(n => n));
         }
 

@@ -98,6 +98,23 @@ namespace Tests.CScript
         }
 
         [Fact]
+        public void IncludeDiamondsAndCyclesGiveEachAncestorOnce()
+        {
+            var hm = HeadersManager.Instance;
+            var f = Files("a.c", "b.h", "c.h", "d.h", "e.h");
+            hm.AddDependency(f[0], f[1]);
+            hm.AddDependency(f[0], f[2]);
+            hm.AddDependency(f[1], f[3]);
+            hm.AddDependency(f[2], f[3]);
+            Assert.Equal(new[] { f[1], f[2], f[0] }, hm.GetAllAnchestors(f[3]).Select(v => v.Data));
+
+            hm.AddDependency(f[3], f[4]);
+            hm.AddDependency(f[4], f[1]);  // b.h, d.h and e.h include each other in a cycle
+            hm.MarkDirty(f[4]);
+            Assert.True(f.All(hm.IsDirty));
+        }
+
+        [Fact]
         public void CleanupDropsDirectIncludesHeadersNoCodeFileReachesAndRemovedFiles()
         {
             var hm = HeadersManager.Instance;
@@ -112,7 +129,7 @@ namespace Tests.CScript
             Assert.Empty(hm.GetDirectAnchestors(f[1]));
 
             hm.RemoveUnusedDependencies();
-            Assert.Equal(new[] { true, true, false, true, true }, f.Select(hm.DoesExist));
+            Assert.Equal(new[] { true, false, false, true, true }, f.Select(hm.DoesExist));
 
             hm.RemoveFile(f[3]);
             Assert.False(hm.DoesExist(f[3]));

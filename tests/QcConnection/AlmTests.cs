@@ -61,6 +61,7 @@ namespace Tests.AlmConnection
         [Theory]
         [InlineData(@"[QC-TEST];;Subject\Web\Login;;", "1")]
         [InlineData(@"[QC-TEST];;Subject\Web\Logout;;", null)]
+        [InlineData(@"[QC-TEST];;Subject\Web\Checkout Or Login;;", null)]  // a name with a filter operator
         [InlineData(@"[QC-TEST];;Components\Web\LoginBC;;", "10")]
         [InlineData(@"[QC-TEST];;Components\Web\Nothing;;", null)]
         [InlineData(@"[QC-RESOURCE];;Resources;;common.dll", "20")]

@@ -53,6 +53,15 @@ namespace Tests.AlmConnection
             Assert.Equal(domain != null, prepared.HaveQcProjectData);
         }
 
+        [Fact]
+        public void PreparedArguments_KeepTheSeparateDomainAndProject_WithoutTheCombinedOne()
+        {
+            QcHost.HandleCommandLine("-connecttotd 1 -tdserver http://localhost:8080/qcbin -domain D -project P -username u -password p");
+
+            var prepared = (QcConnectionPreparedAgruments)UttConnectionService.PreparedConnectionArguments;
+            Assert.Equal(("D", "P"), (prepared.QcDomain, prepared.QcProject));
+        }
+
         // Job 13
         [Fact]
         public void AutoStart_WithPreparedArguments_ConnectsShowingProgress_AndSavesTheHistory()

@@ -77,10 +77,12 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 				this._literal = new List<string>();
 				this._literal.Add(this._literalClone);
 			}
-			this._literal.Add(that._literalClone);
+			// Literal joins any pieces that literal has absorbed itself.
+			this._literal.Add(that.Literal);
 			// The absorbed literal is emptied, so reading its Literal afterwards gives an empty
 			// string.
 			that._literalClone = string.Empty;
+			that._literal = null;
 
 			// The span runs from this literal's start to the appended literal's end, covering any
 			// gap between the pieces.

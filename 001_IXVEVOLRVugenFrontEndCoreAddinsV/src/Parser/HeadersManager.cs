@@ -37,15 +37,14 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 
 		private List<string> _predefinedTypes;
 
-		private static HeadersManager _instance;
+		private static readonly HeadersManager _instance = new HeadersManager();
 		/// <summary>
-		/// Creates the instance lazily with no lock, so two threads calling at once can each build
-		/// one.
+		/// The instance is created once, when the class is first used.
 		/// </summary>
 		internal static HeadersManager Instance
 		{
 			get {
-				return _instance ?? (_instance = new HeadersManager());
+				return _instance;
 			}
 		}
 
@@ -189,20 +188,11 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 		}
 
 		/// <summary>
-		/// Decides using only the first ancestor found. A file with no ancestors counts as not a
-		/// header and is kept.
+		/// Decides by the file's own extension: any file that is not a .c or .tux file is a header.
 		/// </summary>
 		private bool IsHeader(Vertex<string> vertex)
 		{
-			var anchestors = GetAllAnchestors(vertex.Data);
-
-			var firstAnchestor = anchestors.FirstOrDefault();
-
-			if (firstAnchestor == null) {
-				return false;
-			}
-
-			var ext = Path.GetExtension(firstAnchestor.Data);
+			var ext = Path.GetExtension(vertex.Data);
 
 			if (ext == null) {
 				return false;
@@ -218,12 +208,12 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 		#endregion
 
 		/// <summary>
-		/// Recursive walk with no visited set; a file reached by several routes appears once for
-		/// each route.
+		/// Recursive walk that skips files already found, so a file reached by several routes, or
+		/// through an include cycle, appears once.
 		/// </summary>
 		private void AuxGetAllAnchestors(string filePath, IList<DependencyVertex> anchestors)
 		{
-			var directAnchestors = GetDirectAnchestors(filePath);
+			var directAnchestors = GetDirectAnchestors(filePath).Where(anchestor => !anchestors.Contains(anchestor)).ToList();
 			anchestors.AddRange(directAnchestors);
 
 			foreach (DependencyVertex directAnchestor in directAnchestors) {
@@ -571,13 +561,16 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 		}
 
 		/// <summary>
-		/// Called without the graph locks used elsewhere, and macros recorded for the file are left
-		/// in place.
+		/// Macros recorded for the file are left in place.
 		/// </summary>
 		public void RemoveFile(string filePath)
 		{
-			_dependencyGraph.RemoveVertex(filePath);
-			_invertDependencyGraph.RemoveVertex(filePath);
+			lock (_dependencyGraph) {
+				_dependencyGraph.RemoveVertex(filePath);
+			}
+			lock (_invertDependencyGraph) {
+				_invertDependencyGraph.RemoveVertex(filePath);
+			}
 
 			if (_fileTypes.ContainsKey(filePath)) {
 				_fileTypes.Remove(filePath);

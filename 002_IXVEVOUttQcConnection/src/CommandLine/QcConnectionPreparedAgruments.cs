@@ -263,10 +263,9 @@ namespace IXVEVO.Utt.QcConnection.CommandLine
 
         private void SetDomainAndProject(string domainAndProjectValue)
         {
+            // Without the combined argument, the separate domain and project arguments stay.
             if (string.IsNullOrWhiteSpace(domainAndProjectValue))
             {
-                QcDomain = null;
-                QcProject = null;
                 return;
             }
 

@@ -189,7 +189,8 @@ namespace Mercury.TD.Client.Ota.QC9
         public void set_Filter(string fieldName, string value) => this[fieldName] = value;
         public IList NewList() => factory.NewList(Text);
 
-        /// <summary>^path^ matches that folder and its subfolders; otherwise a value, optionally quoted, with * wildcards.</summary>
+        /// <summary>^path^ matches that folder and its subfolders; otherwise a value, optionally quoted, with * wildcards;
+        /// in an unquoted value " Or " separates alternatives.</summary>
         public static bool Matches(object field, string condition)
         {
             string value = field is ISubjectNode node ? node.Path : Convert.ToString(field, CultureInfo.InvariantCulture) ?? "";
@@ -200,6 +201,8 @@ namespace Mercury.TD.Client.Ota.QC9
             }
             if (condition.Length > 1 && (condition[0] == '"' || condition[0] == '\'') && condition[^1] == condition[0])
                 condition = condition[1..^1];
+            else if (Regex.IsMatch(condition, " or ", RegexOptions.IgnoreCase))
+                return Regex.Split(condition, " or ", RegexOptions.IgnoreCase).Any(part => Matches(field, part));
             return Regex.IsMatch(value, "^" + Regex.Escape(condition).Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
         }
     }

@@ -42,6 +42,7 @@ namespace ICSharpCode.SharpDevelop.Gui
     {
         /// <summary>Setting another view raises ActiveViewContentChanged.</summary>
         IViewContent ActiveViewContent { get; set; }
+        ICollection<IViewContent> ViewContentCollection { get; }
         event EventHandler ActiveViewContentChanged;
         void ShowView(IViewContent content);
         void CloseView(IViewContent content);
@@ -75,6 +76,9 @@ namespace ICSharpCode.SharpDevelop.Gui
         }
 
         public event EventHandler ActiveViewContentChanged;
+
+        /// <summary>The open views.</summary>
+        public ICollection<IViewContent> ViewContentCollection => _views;
 
         /// <summary>Opens a view: its file becomes an opened file, is parsed, and the view becomes active.</summary>
         public void ShowView(IViewContent content)

@@ -657,9 +657,10 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 
             // Columns are shifted by one to match the 1-based columns used by DomRegion. The end
             // is placed just past the first ')' in the location text, so the region covers only
-            // the declarator header up to its closing parenthesis, not the body.
+            // the declarator header up to its closing parenthesis, not the body. On a later line
+            // the column counts from the line start.
             return new DomRegion(location.StartLine, location.StartColumn + 1, location.StartLine + row,
-                                 location.StartColumn + col + 1);
+                                 (row == 0 ? location.StartColumn : 0) + col + 1);
         }
 
 	    private static DomRegion LocationToRegion(AnsiCLocation location)
