@@ -105,7 +105,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
         {
             // The file marked dirty is the one whose document changed, whichever view is active.
             IViewContent viewContent = WorkbenchSingleton.Workbench.ViewContentCollection.FirstOrDefault(
-                view => UttCodeEditor.GetAvalonTextArea(view) != null && UttCodeEditor.GetAvalonTextArea(view).Document == sender);
+                view => UttCodeEditor.GetAvalonTextArea(view)?.Document == sender);
             if (viewContent != null)
                 HeadersManager.Instance.MarkDirty(viewContent.PrimaryFileName);
         }
