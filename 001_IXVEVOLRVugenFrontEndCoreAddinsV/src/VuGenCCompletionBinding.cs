@@ -98,8 +98,9 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
             // and the caret is left just after the quote.
             if (CanShowTransactionList(identifierExpressionResult))
             {
-                editor.Document.Insert(editor.Caret.Offset, "(\"");
-                editor.Caret.Offset = editor.Caret.Offset + 2;
+                int offset = editor.Caret.Offset;
+                editor.Document.Insert(offset, "(\"");
+                editor.Caret.Offset = offset + 2;
 
                 ShowTransactionsList(editor, identifierExpressionResult);
                 // The parenthesis has already been inserted above, so the editor must not insert

@@ -72,7 +72,7 @@ namespace ICSharpCode.AvalonEdit.Document
 
 namespace ICSharpCode.AvalonEdit.Editing
 {
-    /// <summary>The caret of a text area; text inserted at the caret's own offset stays after it.</summary>
+    /// <summary>The caret of a text area; text inserted at the caret's own offset goes in front of it.</summary>
     public class Caret : ITextEditorCaret
     {
         readonly TextDocument _document;
@@ -84,7 +84,7 @@ namespace ICSharpCode.AvalonEdit.Editing
             _document.Changed += (s, e) =>
             {
                 int offset = _offset;
-                if (offset > e.Offset)
+                if (offset >= e.Offset)
                     offset = Math.Max(e.Offset, offset - e.RemovedText.Length) + e.InsertedText.Length;
                 Offset = offset;
             };
