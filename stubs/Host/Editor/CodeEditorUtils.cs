@@ -98,9 +98,7 @@ namespace IXVEVO.Utt.CodeEditorUtils
                 editor.Select(start, 0);
                 editor.Caret.Offset = start;
             }
-            int offset = editor.Caret.Offset;
-            editor.Document.Insert(offset, ch.ToString());
-            editor.Caret.Offset = offset + 1;
+            editor.Document.Insert(editor.Caret.Offset, ch.ToString());
         }
 
         /// <summary>What the Ctrl+Space command binding runs: completion in the active editor.</summary>
