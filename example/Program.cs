@@ -1,6 +1,6 @@
 // The host's part for the two add-ins: loads the .addin manifests found beside this program into the add-in
 // tree, hands the command line to the registered command-line handlers, runs the auto-start commands, prints
-// the progress messages and the ALM connection state, then shows the ALM jobs once against the connected
+// the progress messages and the ALM connection state, then looks up ALM items and versions once against the connected
 // project. The script and editor part is RunScriptHost (example/ScriptHost.cs).
 using System;
 using System.Collections.Generic;

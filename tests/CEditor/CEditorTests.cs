@@ -98,7 +98,6 @@ namespace Tests.CEditor
             return editor.ActiveInsightWindow == null ? null : (string)editor.ActiveInsightWindow.SelectedItem.Header;
         }
 
-        // Job 6
         [Fact]
         public void CtrlSpaceInAFunctionListsKeywordsConstantsStepsFunctionsAndVariablesInScope()
         {
@@ -130,7 +129,6 @@ namespace Tests.CEditor
             Assert.Null(editor.ActiveCompletionWindow);
         }
 
-        // Job 7
         [Theory]
         [InlineData('t', 0, true)]
         [InlineData('_', 0, true)]
@@ -145,7 +143,6 @@ namespace Tests.CEditor
             if (shown) Assert.Contains("lr_save_string", Items(editor));
         }
 
-        // Job 8
         [Theory]
         [InlineData(10, "lr_save_string(", "lr_save_string([param_value], param_name)", "lr_save_string(param_value, [param_name])")]
         [InlineData(15, "add(", "add([a], b)", "add(a, [b])")]  // a function of the file
@@ -172,7 +169,6 @@ namespace Tests.CEditor
             Assert.Equal(expected, Insight(editor));
         }
 
-        // Job 9
         [Fact]
         public void OpeningParenthesisAfterEndTransactionInsertsQuoteAndListsTransactions()
         {
@@ -196,7 +192,6 @@ namespace Tests.CEditor
             Assert.Equal(new[] { expected }, Items(editor));
         }
 
-        // Job 10
         [Theory]
         [InlineData(6, 5, "API step: lr_start_transaction")]
         [InlineData(9, 32, "API constant: LR_AUTO")]
@@ -208,7 +203,6 @@ namespace Tests.CEditor
             Assert.Equal(expected, UttCodeEditor.RequestToolTip(editor, editor.Document.PositionToOffset(line, column)));
         }
 
-        // Job 11
         static bool CommandEnabled(string id)
         {
             Codon command = AddInTree.GetTreeNode(UttCodeEditor.EditMenuPath).Codons.Single(c => c.Id == id);

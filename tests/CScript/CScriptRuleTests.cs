@@ -6,7 +6,7 @@ using static Tests.CScript.ScriptHost;
 
 namespace Tests.CScript
 {
-    /// <summary>The rules jobs 1, 3 and 5 rest on: step folding text, and the headers manager's dependency, dirty and cleanup rules.</summary>
+    /// <summary>The rules that parsing rests on: step folding text, and the headers manager's dependency, dirty and cleanup rules.</summary>
     [Collection("Workbench")]
     public class CScriptRuleTests
     {

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.AlmConnection
 {
-    /// <summary>Jobs 15-18 against the stand-in project (stubs/alm-project.xml), connected through the auto-start command.</summary>
+    /// <summary>ALM names, items, version control and version command helpers against the stand-in project (stubs/alm-project.xml), connected through the auto-start command.</summary>
     [Collection("QcConnection")]
     public class AlmTests
     {
@@ -18,7 +18,6 @@ namespace Tests.AlmConnection
 
         static IBaseField Item(string vPath) => AlmUtils.GetItemFromVPath(vPath);
 
-        // Job 15
         [Fact]
         public void VirtualTestPath_IsBuiltAndParsedBack()
         {
@@ -57,7 +56,6 @@ namespace Tests.AlmConnection
             Assert.Equal(valid, AlmPathUtils.IsValidAlmPath(vPath));
         }
 
-        // Job 16
         [Theory]
         [InlineData(@"[QC-TEST];;Subject\Web\Login;;", "1")]
         [InlineData(@"[QC-TEST];;Subject\Web\Logout;;", null)]
@@ -95,7 +93,6 @@ namespace Tests.AlmConnection
             Assert.False(AlmUtils.IsAlmItemExists(@"[QC-TEST];;Subject\Web\Login;;"));
         }
 
-        // Job 17
         [Fact]
         public void Test_IsCheckedOutAndIn_WithItsVersions()
         {
@@ -149,7 +146,6 @@ namespace Tests.AlmConnection
             Assert.Equal("replaced", manager.GetItemVersions(item).Last().Comment);
         }
 
-        // Job 18
         [Fact]
         public void VersionCommandHelpers_AreBuiltThroughTheDoozer_FromTheAddInTree()
         {

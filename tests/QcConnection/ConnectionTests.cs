@@ -16,7 +16,6 @@ namespace Tests.AlmConnection
     {
         public ConnectionTests() => QcHost.Reset();
 
-        // Job 12
         [Fact]
         public void CommandLine_ReachesTheManifestHandler_AndBecomesThePreparedArguments()
         {
@@ -62,7 +61,6 @@ namespace Tests.AlmConnection
             Assert.Equal(("D", "P"), (prepared.QcDomain, prepared.QcProject));
         }
 
-        // Job 13
         [Fact]
         public void AutoStart_WithPreparedArguments_ConnectsShowingProgress_AndSavesTheHistory()
         {
@@ -128,7 +126,6 @@ namespace Tests.AlmConnection
             Assert.False(File.Exists(QcHost.HistoryFile));
         }
 
-        // Job 14
         [Fact]
         public void History_IsSavedAndLoadedBack_WithTheRecentServers_AndAnEncryptedPassword()
         {

@@ -12,9 +12,9 @@ using static Tests.CScript.ScriptHost;
 
 namespace Tests.CScript
 {
-    /// <summary>Jobs 1-5: C files parsed by VuGenCParser as the parser service and the workbench run it.</summary>
+    /// <summary>C files parsed by VuGenCParser as the parser service and the workbench run it.</summary>
     [Collection("Workbench")]
-    public class CScriptJobTests
+    public class VuGenCParserTests
     {
         const string Action = "#include \"globals.h\"\n" +
             "/* first line\n   second line */\n" +
