@@ -257,9 +257,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
     {
         internal static IVuGenScript GetActiveScript()
         {
-            IVuGenScript activeScript =
-                VuGenServiceManager.GetService<IVuGenProjectService>().GetActiveScript();
-            return activeScript;
+            return VuGenServiceManager.GetService<IVuGenProjectService>().GetActiveScript();
         }
 
         /// <summary>

@@ -175,8 +175,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                 return false;
             }
 
-            string lastMethodName = identifierExpressionResult.TrimmedExpression;
-            return TransactionCompletionItemsProvider.IsEndTransactionStep(lastMethodName);
+            return TransactionCompletionItemsProvider.IsEndTransactionStep(identifierExpressionResult.TrimmedExpression);
         }
 
         private bool ShowTransactionsList(ITextEditor editor, VuGenCExpressionResult identifierExpressionResult)
@@ -264,9 +263,9 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                 = CodeCompletionManager.Instance.GetCompletionList(CLanguage, axes);
 
             // Create custom codecompletionitems (typically for templates).
-            VuGenCResolver unmanaged_resolver = new VuGenCResolver();
+            VuGenCResolver resolver = new VuGenCResolver();
 
-            List<ICompletionItem> completionItemList = unmanaged_resolver.
+            List<ICompletionItem> completionItemList = resolver.
                 CtrlSpace(editor.Caret.Line, editor.Caret.Column,
                     ParserService.GetParseInformation(editor.FileName), string.Empty);
 
@@ -353,8 +352,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                 if (_lrStepsFakeCompilationUnit == null)
                 {
                     _lrStepsFakeCompilationUnit = new LrStepsFakeCompilationUnit();
-                    IClass rootClass = _lrStepsFakeCompilationUnit.RootClass;
-                    LrStepsFakeMethodsFiller.FillLrMethods(rootClass);
+                    LrStepsFakeMethodsFiller.FillLrMethods(_lrStepsFakeCompilationUnit.RootClass);
                 }
 
                 return _lrStepsFakeCompilationUnit.RootClass;

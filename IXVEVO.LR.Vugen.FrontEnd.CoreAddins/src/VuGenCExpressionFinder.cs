@@ -98,8 +98,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
             }
 
             // The region holds only the caret position, not the extent of the word.
-            DomRegion expresionDomRegion = new DomRegion(offsetLocation.Line, offsetLocation.Column);
-            return new ExpressionResult(expression, expresionDomRegion, ExpressionContext.Global, null);
+            return new ExpressionResult(expression, new DomRegion(offsetLocation.Line, offsetLocation.Column), ExpressionContext.Global, null);
         }
 
         #endregion
@@ -122,13 +121,11 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
 
             // Standard case: if user types '(' after a method name, we can directly
             // extract the method identifier before it, and return it.
-            VuGenCExpressionResult methodIdentifierExpressionResult;
             // Right after '(' is typed, the caret sits just past it, so the identifier ends at
             // caret - 1.
             if (isOpenParenthesisTyped)
             {
-                methodIdentifierExpressionResult = CreateIdentifierExpressionResult(editor, editor.Caret.Offset - 1);
-                return methodIdentifierExpressionResult;
+                return CreateIdentifierExpressionResult(editor, editor.Caret.Offset - 1);
             }
 
             // If opening parenthesis typed is not true, we start iterating from the

@@ -127,8 +127,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
         {
             // The hash is built from the same three fields Equals uses, so equal values hash
             // alike, e.g. "foo_10:12".
-            string hashValue = string.Format("{0}_{1}:{2}", _expression, _startOffset.ToString(), _endOffset.ToString());
-            return hashValue.GetHashCode();
+            return string.Format("{0}_{1}:{2}", _expression, _startOffset.ToString(), _endOffset.ToString()).GetHashCode();
         }
 
         /// <summary>

@@ -68,22 +68,21 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
 
             // Built-in API steps are searched before user functions, so a user function with the
             // same name as a built-in step is never shown.
-            IMethod identifier = FindMethod(VuGenCCompletionBinding.LrStepsFakeClass, identifierExpressionResult.TrimmedExpression);
+            IMethod method = FindMethod(VuGenCCompletionBinding.LrStepsFakeClass, identifierExpressionResult.TrimmedExpression);
 
             // If no identifier match in the fake class, we use the compilation unit
             // of the current document in order to analyze match with the user-entered text.
             // This way, user-defined functions can be found.
-            if (identifier == null)
+            if (method == null)
             {
-                identifier = FindMethod(vuGenCDefaultCompilationUnit.ProjectContent, identifierExpressionResult.TrimmedExpression);
-                if (identifier == null)
+                method = FindMethod(vuGenCDefaultCompilationUnit.ProjectContent, identifierExpressionResult.TrimmedExpression);
+                if (method == null)
                 {
                     return identifierInsightItems;
                 }
             }
 
-            var methodItem = new MethodInsightItem(identifier);
-            identifierInsightItems.Add(methodItem);
+            identifierInsightItems.Add(new MethodInsightItem(method));
 
             return identifierInsightItems;
         }

@@ -309,11 +309,11 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
         {
             bool success;
             var oldParseInf = ParserService.GetExistingParseInformation(projectContent, filePath);
-            var am = HeadersManager.Instance;
+            var headersManager = HeadersManager.Instance;
 
             // If the header is already known to the headers manager, has no unparsed edits and has
             // parse information, the previous result is reused without parsing again.
-            if (am.DoesExist(filePath) && !am.IsDirty(filePath) && oldParseInf != null && oldParseInf.CompilationUnit != null)
+            if (headersManager.DoesExist(filePath) && !headersManager.IsDirty(filePath) && oldParseInf != null && oldParseInf.CompilationUnit != null)
             {
                 success = ((VuGenCompilationUnit)oldParseInf.CompilationUnit).IsLastParsingSucceed;
             }
@@ -324,7 +324,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                 if (success)
                     HeadersManager.Instance.UnMarkDirty(filePath);
                 else
-                    am.MarkDirty(filePath);
+                    headersManager.MarkDirty(filePath);
             }
             return success;
         }
@@ -572,7 +572,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                 {
                     string commentText = comment.CommentText;
                     int pos = commentText.Length;
-                    int taghash = -1;
+                    int tagIndex = -1;
                     for (int i = 0; i < tags.Length; ++i)
                     {
                         string tag = tags[i];
@@ -587,15 +587,15 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
                                 if (isValid)
                                 {
                                     pos = x;
-                                    taghash = i;
+                                    tagIndex = i;
                                 }
                             }
                         }
                     }
 
-                    if (taghash >= 0)
+                    if (tagIndex >= 0)
                     {
-                        var tag = tags[taghash];
+                        var tag = tags[tagIndex];
                         commentText = commentText.Substring(pos + tag.Length);
                         if (commentText.StartsWith(@"/*"))
                         {
@@ -617,16 +617,16 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
 
         private void HandleStrings(VuGenCCompilationUnit compilationUnit)
         {
-            var comments = new List<ICString>(_cParser.Strings.Count);
+            var strings = new List<ICString>(_cParser.Strings.Count);
             foreach (AstCStringLiteral string_literal in _cParser.Strings)
             {
-                comments.Add(new DefaultCString(string_literal.Literal,
+                strings.Add(new DefaultCString(string_literal.Literal,
                                                 new DomRegion(
                                                     string_literal.Location.StartLine, string_literal.Location.StartColumn,
                                                     string_literal.Location.EndLine, string_literal.Location.EndColumn)));
             }
 
-            compilationUnit.StringLiterals = comments;
+            compilationUnit.StringLiterals = strings;
         }
 
         public string ParserId
@@ -657,12 +657,12 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
 
             var actions = vugenScript.GetActions(true);
 
-            var includeMap = HeadersManager.Instance;
+            var headersManager = HeadersManager.Instance;
 
             // An action is re-parsed if it is dirty, has a dirty dependency, is unknown to the
             // headers manager, or is not resolved. Actions come before extra files in the list.
             IList<string> parseableCandidates = actions.Select(action => action.FullFileName)
-                .Where(name => (includeMap.IsDirty(name) || includeMap.HasDirtyDependency(name) || !includeMap.DoesExist(name) || !includeMap.IsResolved(name))).ToList();
+                .Where(name => (headersManager.IsDirty(name) || headersManager.HasDirtyDependency(name) || !headersManager.DoesExist(name) || !headersManager.IsResolved(name))).ToList();
 
             var extraFiles = vugenScript.GetExtraFiles(true);
             // It's PERHAPS more important to preprocess actions rather then extra files.
@@ -670,7 +670,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding
             parseableCandidates.AddRange(
                     extraFiles.Select(extraFile => extraFile.FullFileName)
                     .Where(name => !IsCodeFile(name))
-                    .Where(name => (includeMap.IsDirty(name) || includeMap.HasDirtyDependency(name) || !includeMap.DoesExist(name) || !includeMap.IsResolved(name))));
+                    .Where(name => (headersManager.IsDirty(name) || headersManager.HasDirtyDependency(name) || !headersManager.DoesExist(name) || !headersManager.IsResolved(name))));
 
             return parseableCandidates;
         }

@@ -21,8 +21,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Commands
             }
 
             IVugenConfigurationService vugenConfigService = VuGenServiceManager.GetService<IVugenConfigurationService>();
-            bool method_insight_enabled = vugenConfigService.CodeCompletionSettings.MethodInsightEnabled;
-            return method_insight_enabled;
+            return vugenConfigService.CodeCompletionSettings.MethodInsightEnabled;
             
         }
 
