@@ -29,7 +29,7 @@ L?'(\\.|[^\\'\r\n])+'                       { return Character(); }
 L?\"(\\.|[^\\\"\r\n])*\"                    { return Value(Tokens.STRING_LITERAL, new AstCStringLiteral(yytext.TrimStart('L'), Location())); }
 "..."|">>="|"<<="|"+="|"-="|"*="|"/="|"%="|"&="|"^="|"|="|">>"|"<<"|"++"|"--"|"->"|"&&"|"||"|"<="|">="|"=="|"!="   { return Operator(); }
 .                                           { return Value(yytext[0], null); }
-<<EOF>>                                     { return Value((int)Tokens.EOF, null); }
+<<EOF>>                                     { return Value(Tokens.EOF, null); }
 
 %%
 

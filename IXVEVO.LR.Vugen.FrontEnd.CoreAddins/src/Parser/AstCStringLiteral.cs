@@ -9,8 +9,8 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 	{
 		private const char QuotesCharacter = '"';
 
-		private List<string> _literal;
-		private string _literalClone;
+		private List<string> _literalParts;
+		private string _literalText;
 
 		public AstCStringLiteral(string literal, AnsiCLocation location) : base(location)
 		{
@@ -21,21 +21,21 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 
 			if (beginningQuote && endingQuote)
 			{
-				this._literalClone = literal.Substring(1, literal.Length - 2);
+				this._literalText = literal.Substring(1, literal.Length - 2);
 			}
 			else if (beginningQuote)
 			{
 				// Only the opening quote is present, so one character is dropped from the front,
 				// e.g. "\"ab" becomes "ab".
-				this._literalClone = literal.Substring(1, literal.Length - 1);
+				this._literalText = literal.Substring(1, literal.Length - 1);
 			}
 			else if (endingQuote)
 			{
-				this._literalClone = literal.Substring(0, literal.Length - 1);
+				this._literalText = literal.Substring(0, literal.Length - 1);
 			}
 			else
 			{
-				this._literalClone = literal;
+				this._literalText = literal;
 			}
 		}
 
@@ -43,46 +43,46 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 		{
 			get
 			{
-				if (this._literal != null)
+				if (this._literalParts != null)
 				{
 					// The joined value is rebuilt on every read once pieces exist, so appends made
 					// after an earlier read still show up.
-					this.UpdateLiteralClone();
+					this.UpdateLiteralText();
 				}
-				return this._literalClone;
+				return this._literalText;
 			}
 		}
 
-		private void UpdateLiteralClone()
+		private void UpdateLiteralText()
 		{
 			int requiredSize = 0;
-			for (int i = 0; i < this._literal.Count; i++)
+			for (int i = 0; i < this._literalParts.Count; i++)
 			{
-				requiredSize += this._literal[i].Length;
+				requiredSize += this._literalParts[i].Length;
 			}
 
 			StringBuilder builder = new StringBuilder(requiredSize);
-			for (int i = 0; i < this._literal.Count; i++)
+			for (int i = 0; i < this._literalParts.Count; i++)
 			{
-				builder.Append(this._literal[i]);
+				builder.Append(this._literalParts[i]);
 			}
 
-			this._literalClone = builder.ToString();
+			this._literalText = builder.ToString();
 		}
 
 		public void Append(AstCStringLiteral that)
 		{
-			if (this._literal == null)
+			if (this._literalParts == null)
 			{
-				this._literal = new List<string>();
-				this._literal.Add(this._literalClone);
+				this._literalParts = new List<string>();
+				this._literalParts.Add(this._literalText);
 			}
 			// Literal joins any pieces that literal has absorbed itself.
-			this._literal.Add(that.Literal);
+			this._literalParts.Add(that.Literal);
 			// The absorbed literal is emptied, so reading its Literal afterwards gives an empty
 			// string.
-			that._literalClone = string.Empty;
-			that._literal = null;
+			that._literalText = string.Empty;
+			that._literalParts = null;
 
 			// The span runs from this literal's start to the appended literal's end, covering any
 			// gap between the pieces.

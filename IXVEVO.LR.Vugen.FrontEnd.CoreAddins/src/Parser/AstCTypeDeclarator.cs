@@ -8,8 +8,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser {
 		/// Hands this node to the visitor's own overload and returns whatever that visit produces.
 		/// </summary>
 		public override object Accept(IAstCVisitor visitor, object data) {
-			object value = visitor.Visit(this, data);
-			return value;
+			return visitor.Visit(this, data);
 		}
 	}
 }

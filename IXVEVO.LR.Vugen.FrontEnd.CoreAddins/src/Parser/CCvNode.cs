@@ -152,9 +152,9 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
         public abstract object Visit(AstCAssignmentExpression assigmentExpression, object data);
         public abstract object Visit(AstCFunctionCall functionCall, object data);
         public abstract object Visit(AstCFunctionDeclarator functionDeclarator, object data);
-        public abstract object Visit(AstCArrayDeclarator declaration, object data);
+        public abstract object Visit(AstCArrayDeclarator declarator, object data);
         public abstract object Visit(AstCTypeDeclarator declarator, object data);
-        public abstract object Visit(AstCFunctionDefinition functionCall, object data);
+        public abstract object Visit(AstCFunctionDefinition functionDefinition, object data);
     }
 }
 

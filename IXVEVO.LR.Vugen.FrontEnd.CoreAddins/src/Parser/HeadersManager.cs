@@ -239,7 +239,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 
 					visitor.TrackingList.RemoveAt(0);
 
-					dependencies.AddRange(visitor.TrackingList.Select((Func<Vertex<string>, DependencyVertex>)(trackedVertex => (DependencyVertex)trackedVertex)));
+					dependencies.AddRange(visitor.TrackingList.Select(trackedVertex => (DependencyVertex)trackedVertex));
 				}
 			}
 
@@ -495,8 +495,8 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 		{
 			var anchestors = GetAllAnchestors(filePath);
 
-			foreach (DependencyVertex dependency in anchestors) {
-				((DependencyVertex)_dependencyGraph.GetVertex(dependency.Data)).IsDirty = true;
+			foreach (DependencyVertex anchestor in anchestors) {
+				((DependencyVertex)_dependencyGraph.GetVertex(anchestor.Data)).IsDirty = true;
 			}
 
 			DependencyVertex vertex;
@@ -515,9 +515,9 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 		/// </summary>
 		public void UnMarkDirty(string filePath)
 		{
-			var anchestors = GetAllDependencies(filePath);
+			var dependencies = GetAllDependencies(filePath);
 
-			foreach (DependencyVertex dependency in anchestors) {
+			foreach (DependencyVertex dependency in dependencies) {
 				dependency.IsDirty = false;
 			}
 
@@ -588,9 +588,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser
 		{
 			var dependencies = GetAllDependencies(filePath);
 
-			var dependencyFiles = dependencies.Select((Func<DependencyVertex, string>)(dependencyVertex => dependencyVertex.Data)).ToList();
-
-			return dependencyFiles;
+			return dependencies.Select(dependencyVertex => dependencyVertex.Data).ToList();
 		}
 
 		#endregion

@@ -9,9 +9,9 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser {
 		object Visit(AstCAssignmentExpression assigmentExpression, object data);
 		object Visit(AstCFunctionCall functionCall, object data);
 		object Visit(AstCFunctionDeclarator functionDeclarator, object data);
-		object Visit(AstCArrayDeclarator declaration, object data);
+		object Visit(AstCArrayDeclarator declarator, object data);
 		object Visit(AstCTypeDeclarator declarator, object data);
-		object Visit(AstCFunctionDefinition functionCall, object data);
+		object Visit(AstCFunctionDefinition functionDefinition, object data);
 	}
 
 	/// <summary>

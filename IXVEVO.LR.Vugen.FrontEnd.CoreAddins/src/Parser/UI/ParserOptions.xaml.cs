@@ -20,8 +20,8 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.UI
           base.LoadOptions();
           // The configuration service is fetched on every load rather than held, so each load
           // reads the current setting.
-          IVugenConfigurationService vSer = VuGenServiceManager.GetService<IVugenConfigurationService>();      
-          enableCLanguage.IsChecked = vSer.Parser.EnableCLanguageParser;
+          IVugenConfigurationService configurationService = VuGenServiceManager.GetService<IVugenConfigurationService>();      
+          enableCLanguage.IsChecked = configurationService.Parser.EnableCLanguageParser;
         }
 
         /// <summary>
@@ -29,10 +29,10 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.UI
         /// </summary>
         public override bool SaveOptions()
         {
-            IVugenConfigurationService vSer = VuGenServiceManager.GetService<IVugenConfigurationService>();
+            IVugenConfigurationService configurationService = VuGenServiceManager.GetService<IVugenConfigurationService>();
             // The setting is written before the base save runs, so the base result decides the
             // return value.
-            vSer.Parser.EnableCLanguageParser = (bool)enableCLanguage.IsChecked;
+            configurationService.Parser.EnableCLanguageParser = (bool)enableCLanguage.IsChecked;
             return base.SaveOptions();
         }
     }

@@ -183,7 +183,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 
 	        FillStepParameters(stepCall, functionCall);
             
-			((VuGenCompilationUnit)_unit).FunctionCalls.Add(stepCall);
+			_unit.FunctionCalls.Add(stepCall);
 
 			AddFunctionCallFolding(functionCall);
 
@@ -217,8 +217,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 		{
 			if (declarator == null)
 				return null;
-			IField field = new DefaultField.LocalVariableField(returnType, declarator.Name, DomRegion.Empty, _unit.RootClass);
-			return field;
+			return new DefaultField.LocalVariableField(returnType, declarator.Name, DomRegion.Empty, _unit.RootClass);
 		}
 
 		private void StoreField(object scope, IField field)
@@ -560,7 +559,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
         private IUttMethod CreateMethodObject(AstCFunctionDeclarator functionDeclarator, AstCDeclaratorInfo astCDeclaratorInfo)
         {
 			IReturnType returnType = VugenCReturnType.DefaultFunctionType;
-			DomRegion ret = new DomRegion();
+			DomRegion bodyRegion = new DomRegion();
 			if (astCDeclaratorInfo != null && astCDeclaratorInfo.AstCDeclarationInfo != null
 				&& astCDeclaratorInfo.AstCDeclarationInfo.DeclarationSpecifiers != null)
 			{
@@ -569,7 +568,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 
 			if (astCDeclaratorInfo != null && astCDeclaratorInfo.AstCDeclarationInfo != null)
 			{
-				ret = LocationToRegion(astCDeclaratorInfo.AstCDeclarationInfo.Location);
+				bodyRegion = LocationToRegion(astCDeclaratorInfo.AstCDeclarationInfo.Location);
 			}
 			
             // The header region is computed before the name check, but a declarator without a name
@@ -585,7 +584,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
             }
 
 			IUttMethod method = new UttMethod(functionDeclarator.DirectDeclarator.Name, returnType,
-					ModifierEnum.Public, functionRegion, ret, _unit.RootClass);
+					ModifierEnum.Public, functionRegion, bodyRegion, _unit.RootClass);
 
 			FillMethodParameters(method, functionDeclarator, astCDeclaratorInfo);
 
@@ -671,7 +670,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 			return new DomRegion(location.StartLine, location.StartColumn + 1, location.EndLine, location.EndColumn + 1);
 		}
 
-		private static IReturnType GetSpecifier(AstCDeclarationSpecifiers declarationSpecifiers)
+		private static IReturnType GetSpecifiersType(AstCDeclarationSpecifiers declarationSpecifiers)
 		{
 			IList<AstCTypeSpecifier> astSpecifiers = declarationSpecifiers.TypeSpecifiers;
 			// With no type specifiers, as in an implicit-int C declaration, the default function
@@ -698,7 +697,7 @@ namespace IXVEVO.LR.Vugen.FrontEnd.CoreAddins.VuGenCBinding.Parser.Visitors.Code
 			// function type.
 			if (declarationSpecifiers == null)
 				return VugenCReturnType.VoidType;
-			IReturnType returnType = GetSpecifier(declarationSpecifiers);
+			IReturnType returnType = GetSpecifiersType(declarationSpecifiers);
 			if (pointer == null)
 				return returnType;
 			IReturnType currentReturnType = returnType;
