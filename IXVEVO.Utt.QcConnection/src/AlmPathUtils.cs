@@ -155,8 +155,7 @@ namespace IXVEVO.Utt.QcConnection
             {
                 return false;
             }
-            bool res = path.StartsWith(AlmAttachmentPrefix);
-            return res;
+            return path.StartsWith(AlmAttachmentPrefix);
         }
 
         private static bool IsValidAlmBCPath(string path)
@@ -280,8 +279,7 @@ namespace IXVEVO.Utt.QcConnection
                 return string.Empty;
             }
 
-            string path = parts[1];
-            return path;
+            return parts[1];
         }
 
         /// <summary>
@@ -336,8 +334,7 @@ namespace IXVEVO.Utt.QcConnection
                 folderPath = UnattachedFolder;
             }
 
-            string path = String.Format("{0};;{1}\\{2};;",AlmPathPrefix, folderPath, testName);
-            return path;
+            return String.Format("{0};;{1}\\{2};;",AlmPathPrefix, folderPath, testName);
         }
 
         #endregion Public Methods

@@ -84,8 +84,7 @@ namespace IXVEVO.Utt.QcConnection
             if (tdConnection4 == null)
                 return null;
 
-            ITest test = GetTest(tdConnection4, testId);
-            return test;
+            return GetTest(tdConnection4, testId);
         }
 
         public static string GetTestVirtualPath(int testId)
@@ -99,9 +98,7 @@ namespace IXVEVO.Utt.QcConnection
                 return null;
 
             string path = GetBaseFieldFolder(test, tdConnection4);
-            string virtualPath = AlmPathUtils.BuildVirtualTestPath(path, test.Name);
-
-            return virtualPath;
+            return AlmPathUtils.BuildVirtualTestPath(path, test.Name);
             
         }
 
@@ -177,8 +174,7 @@ namespace IXVEVO.Utt.QcConnection
                 var fileNameTrimmed = string.Empty;
                 var entityPath = string.Empty;
                 var path = vPath.Substring(0, lastIndPos);
-                var trimStr = new[] { ';' };
-                fileNameTrimmed = fileName.TrimEnd(trimStr);
+                fileNameTrimmed = fileName.TrimEnd(';');
 
                 var virtualPathsArr = path.Split(new []{ ";;" }, StringSplitOptions.RemoveEmptyEntries);
                 // Throws if the path holds nothing but ";;" separators, because the split then
@@ -269,8 +265,7 @@ namespace IXVEVO.Utt.QcConnection
 
             // Throws ApplicationException when no test exists at the path.
             var test = GetTest(tdConnection, path);
-            var factory = (IAttachmentFactory)test.Attachments;
-            return factory;
+            return (IAttachmentFactory)test.Attachments;
         }
 
         private static IList GetListFromFactory(IBaseFactory factory, IEnumerable<KeyValuePair<string, string>> fieldsValues)
@@ -334,8 +329,7 @@ namespace IXVEVO.Utt.QcConnection
                 if (testList.Count != 1)
                     return null;
 
-                var test = testList[1] as ITest;
-                return test;
+                return testList[1] as ITest;
             }
             catch (Exception ex)
             {
@@ -520,8 +514,7 @@ namespace IXVEVO.Utt.QcConnection
             }
             var rootResourceFolderFactory = GetRootResourceFolderFactory(connection4);
 
-            var qcResource = GetResource(connection4, rootResourceFolderFactory, vPath);
-            return qcResource;
+            return GetResource(connection4, rootResourceFolderFactory, vPath);
         }
 
         private static IQCResourceFolderFactory GetRootResourceFolderFactory(ITDConnection4 connection4)
@@ -561,8 +554,7 @@ namespace IXVEVO.Utt.QcConnection
         /// </summary>
         private static IQCResource GetResource(ITDConnection4 tdConnection, IQCResourceFolderFactory rootResourceFolderFactory, string strResourcePath)
         {
-            var vrPathSeparator = new[] { ";;" };
-            var splitStrArr = strResourcePath.Split(vrPathSeparator, StringSplitOptions.None);
+            var splitStrArr = strResourcePath.Split(new[] { ";;" }, StringSplitOptions.None);
             var splitCount = splitStrArr.Length;
             const char charSeparator = ';';
 
@@ -584,9 +576,7 @@ namespace IXVEVO.Utt.QcConnection
             }
 
             var qcResourceName = splitStrArr[splitCount - 1].Trim('\\');
-            var qcResourceFolderChild = GetSysTreeNodeChild(qcResFolder, qcResourceName);
-            var qcRes = qcResourceFolderChild as IQCResource;
-            return qcRes;
+            return GetSysTreeNodeChild(qcResFolder, qcResourceName) as IQCResource;
         }
 
         /// <summary>
@@ -600,8 +590,7 @@ namespace IXVEVO.Utt.QcConnection
             {
                 return null;
             }
-            var charArr = new[] { ';' };
-            var treeFolderNameWithoutTrailing = resourceFolderName.TrimEnd(charArr);
+            var treeFolderNameWithoutTrailing = resourceFolderName.TrimEnd(';');
 
             treeFilter["RFO_NAME"] = "\"" + treeFolderNameWithoutTrailing + "\"";
             var filterItems = treeFilter.NewList();

@@ -13,8 +13,7 @@ namespace IXVEVO.Utt.QcConnection
         public IEnumerable<AlmVersionInfo> GetItemVersions(IBaseField versionedItem)
         {
             AlmVersionedEntityWrapper entityWrapper = new AlmVersionedEntityWrapper(versionedItem);
-            var versions = entityWrapper.Versions();
-            return versions;
+            return entityWrapper.Versions();
         }
 
         /// <summary>

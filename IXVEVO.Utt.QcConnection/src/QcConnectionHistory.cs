@@ -22,7 +22,7 @@ namespace IXVEVO.Utt.QcConnection
         /// <summary>
         /// The path of the history configuration file
         /// </summary>
-        private static readonly string ConfigId = Path.Combine(PropertyService.ConfigDirectory, "utt.config.LastQcConnection.xml");
+        private static readonly string ConfigFilePath = Path.Combine(PropertyService.ConfigDirectory, "utt.config.LastQcConnection.xml");
 
         /// <summary>
         /// The password value of the history
@@ -131,7 +131,7 @@ namespace IXVEVO.Utt.QcConnection
         {
             get
             {
-                return File.Exists(ConfigId);
+                return File.Exists(ConfigFilePath);
             }
         }
 
@@ -168,7 +168,7 @@ namespace IXVEVO.Utt.QcConnection
             // history rather than an exception, so callers always get a usable object.
             try
             {
-                IWritableConfiguration config = ConfigurationFactory.GetWritableXmlConfig(ConfigId);
+                IWritableConfiguration config = ConfigurationFactory.GetWritableXmlConfig(ConfigFilePath);
                 QcConnectionHistory history = new QcConnectionHistory
                 {
                     UserName = config.GetString("root", "user", null),
@@ -211,12 +211,10 @@ namespace IXVEVO.Utt.QcConnection
         {
             // Only IsolatedDeployment is read. Every other field keeps its default, so this
             // instance must not be saved back, or it would overwrite the stored connection.
-            QcConnectionHistory history = LoadWithDelegate((historyObject, config) =>
+            return LoadWithDelegate((historyObject, config) =>
             {
                 historyObject.IsolatedDeployment = config.GetBool("root", "isolatedDeployment", false);
             });
-
-            return history;
         }
 
         /// <summary>
@@ -227,12 +225,10 @@ namespace IXVEVO.Utt.QcConnection
         {
             // Only ShouldRestoreConnection is read. Saving this instance would blank the other
             // stored values.
-            QcConnectionHistory history = LoadWithDelegate((historyObject, config) =>
+            return LoadWithDelegate((historyObject, config) =>
             {
                 historyObject.ShouldRestoreConnection = config.GetBool("root", "restoreConnection", false);
             });
-
-            return history;
         }
 
         /// <summary>
@@ -246,7 +242,7 @@ namespace IXVEVO.Utt.QcConnection
             // are discarded.
             try
             {
-                IWritableConfiguration config = ConfigurationFactory.GetWritableXmlConfig(ConfigId);
+                IWritableConfiguration config = ConfigurationFactory.GetWritableXmlConfig(ConfigFilePath);
                 QcConnectionHistory history = new QcConnectionHistory();
 
                 PerformOnLoad(history, config);
@@ -270,7 +266,7 @@ namespace IXVEVO.Utt.QcConnection
             // file. Loads do not take it.
             lock (Mutex)
             {
-                IWritableConfiguration config = ConfigurationFactory.GetWritableXmlConfig(ConfigId);
+                IWritableConfiguration config = ConfigurationFactory.GetWritableXmlConfig(ConfigFilePath);
 
                 // Null strings are written as empty strings, so a later Load returns empty
                 // strings, not null, for these fields.

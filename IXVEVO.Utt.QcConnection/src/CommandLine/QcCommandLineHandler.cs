@@ -30,7 +30,7 @@ namespace IXVEVO.Utt.QcConnection.CommandLine
         protected override bool AreCommandLineArgumentsValid(string[] args)
         {
             // Fewer than 8 values, that is four pairs, are rejected.
-            return args.Length >= 8;
+            return args.Length >= QcConnectionPreparedAgruments.MinNumberOfArguments;
         }
     }
 }
